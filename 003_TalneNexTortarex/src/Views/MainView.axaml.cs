@@ -1,0 +1,14 @@
+using Avalonia.Controls;
+
+namespace TalneNex.Tortarex.Views;
+
+public partial class MainView : UserControl
+{
+    /// <summary>
+    /// Layout and bindings come from MainView.axaml; the data context must be a MainViewModel.
+    /// </summary>
+    public MainView()
+    {
+        InitializeComponent();
+    }
+}
