@@ -11,7 +11,6 @@ using TalneNex.Configuration;
 using TalneNex.Core;
 using TalneNex.Core.Services;
 using TalneNex.Core.Utils;
-using TalneNex.Modules;
 using TalneNex.Utils;
 using TalneNex.ViewModels;
 
