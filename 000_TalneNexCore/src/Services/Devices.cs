@@ -9,7 +9,7 @@ public interface ISpiDevice
     void TransferFullDuplex(ReadOnlySpan<byte> writeBuffer, Span<byte> readBuffer);
 
     /// <summary>
-    /// Writes, then reads in a second transfer of the read buffer's length.
+    /// Writes, then clocks the read buffer's own bytes out while reading into it.
     /// </summary>
     void WriteThenRead(ReadOnlySpan<byte> writeBuffer, Span<byte> readBuffer);
 }
@@ -63,11 +63,12 @@ public class SpiDeviceFactory(GpioController gpioController, Func<SpiConnectionS
         public void WriteThenRead(ReadOnlySpan<byte> writeBuffer, Span<byte> readBuffer)
         {
             var write = writeBuffer.ToArray();
+            var sent = readBuffer.ToArray();
             var read = new byte[readBuffer.Length];
             Selected(() =>
             {
                 device.Write(write);
-                device.Read(read);
+                device.TransferFullDuplex(sent, read);
             });
             read.CopyTo(readBuffer);
         }

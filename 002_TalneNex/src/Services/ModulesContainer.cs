@@ -339,7 +339,7 @@ public class ModulesContainer : INotifyPropertyChanged
 
             return true;
         }
-        else if (moduleInfo.InterfaceType == InterfaceType.I2c)
+        else if (moduleInfo.InterfaceType == InterfaceType.I2C)
         {
             if (data.DeviceOptions is not I2cDeviceOptionsJsonModel options) return false;
             var bus = _availableDevices.I2c.FirstOrDefault(b => b.Number == options.I2cBus);
@@ -379,7 +379,7 @@ public class ModulesContainer : INotifyPropertyChanged
 
             return true;
         }
-        else if (moduleInfo.InterfaceType == InterfaceType.Free)
+        else if (moduleInfo.InterfaceType == InterfaceType.None)
         {
             onSuccess = _ => {};
             return true;
