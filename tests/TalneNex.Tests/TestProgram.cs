@@ -1,0 +1,82 @@
+using System.Text.Json;
+using Avalonia;
+using Avalonia.Headless;
+using Avalonia.Threading;
+using Microsoft.Extensions.DependencyInjection;
+using TalneNex.Core;
+using TalneNex.Core.Services;
+using TalneNex.Services;
+
+[assembly: AvaloniaTestApplication(typeof(TalneNex.Tests.TestProgram))]
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace TalneNex.Tests;
+
+/// <summary>
+/// Starts the program as its App does, on the stand-in board, with a configuration file of its own.
+/// </summary>
+public static class TestProgram
+{
+    private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<IServiceProvider, string> Paths = new();
+
+    public static AppBuilder BuildAvaloniaApp() => AppBuilder.Configure<App>().UseHeadless(new AvaloniaHeadlessPlatformOptions());
+
+    /// <summary>
+    /// The program's services once its modules have loaded; the file holds the given configuration
+    /// (JSON), or nothing.
+    /// </summary>
+    public static async Task<ServiceProvider> Start(string? configurationJson = null, string? path = null)
+    {
+        Environment.SetEnvironmentVariable("TALNENEX_BOARD", "stand-in");
+        path ??= Path.Combine(Path.GetTempPath(), $"talnenex-{Guid.NewGuid()}.json");
+        if (configurationJson is not null) File.WriteAllText(path, configurationJson);
+        var services = App.CreateServices(path);
+        Paths.Add(services, path);
+        App.CreateMainWindow(services);
+        await services.GetRequiredService<ModulesContainer>().Task;
+        Dispatcher.UIThread.RunJobs();
+        return services;
+    }
+
+    /// <summary>
+    /// Saves the modules, closes this program and starts another on the same configuration file.
+    /// </summary>
+    public static async Task<ServiceProvider> Restart(ServiceProvider services)
+    {
+        services.GetRequiredService<ModulesContainer>().SaveModules();
+        Paths.TryGetValue(services, out var path);
+        foreach (var module in services.GetRequiredService<ModulesContainer>().Modules) (module.Instance as IDisposable)?.Dispose();
+        await services.DisposeAsync();
+        return await Start(path: path);
+    }
+
+    /// <summary>
+    /// Adds a module as the add_module command does: created, its resources claimed, listed.
+    /// </summary>
+    public static Module AddModule(this IServiceProvider services, string id, Func<IAvailableDevices, DeviceOptions> options)
+    {
+        var container = services.GetRequiredService<ModulesContainer>();
+        var devices = services.GetRequiredService<IAvailableDevices>();
+        var module = container.CreateModule(container.AvailableModules.Single(m => m.Id == id), options(devices));
+        container.AddModuleDeviceOptionsToUsed(module);
+        container.Modules.Add(module);
+        return module;
+    }
+
+    public static Module AddSpiModule(this IServiceProvider services, string id, int bus = 0, int le = 1) =>
+        services.AddModule(id, d => new SpiDeviceOptions(d.Spi[bus], d.Spi[bus].Le.Single(l => l.Number == le)));
+
+    public static Module AddParallelModule(this IServiceProvider services, string id, params int[] pins) =>
+        services.AddModule(id, d => new ParallelDeviceOptions(pins.Select(n => d.Gpio.Single(p => p.Number == n))));
+
+    /// <summary>
+    /// What the stand-in board recorded from here on: "GPIO 5 Low", "SPI 0 write 0A0B", ...
+    /// </summary>
+    public static Func<string[]> WatchBoard()
+    {
+        var start = ControlBoard.StandInBoard.Log.Count;
+        return () => ControlBoard.StandInBoard.Log.Skip(start).ToArray();
+    }
+
+    public static JsonElement Json(string text) => JsonDocument.Parse(text).RootElement;
+}
