@@ -1,8 +1,6 @@
 using Avalonia.Controls;
 using Avalonia.Interactivity;
 using Avalonia.Markup.Xaml;
-using TalneNex.Plugins;
-using ValviTix.plugins.TalneNex.K1324PM1U.ViewModels;
 using System.Device.Gpio;
 
 namespace TalneNex.K1324PM1U
