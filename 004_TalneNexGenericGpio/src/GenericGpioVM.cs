@@ -36,7 +36,7 @@ public class GenericGpioVM : ViewModelBase, IDisposable
         _number = number;
 
         // The list is reversed so the first entry is the most significant bit: with pins A,B,C and
-        // number 1, C is set and shown last with Index 0.
+        // number 1, A is set and shown last with Index 0.
         var pinsState = (number == 0 ? 
             parallelDevice.Options.Pins.Reverse().Select((p, i) => new PinState
             {
@@ -47,7 +47,7 @@ public class GenericGpioVM : ViewModelBase, IDisposable
             parallelDevice.Options.Pins.Reverse().Select((p, i) => new PinState
             {
                 Pin = p,
-                State = (number & (1 << i)) > 0,
+                State = (number & (1 << (PinCount - 1 - i))) > 0,
                 Index = PinCount - 1 - i
             }))
             .ToList();

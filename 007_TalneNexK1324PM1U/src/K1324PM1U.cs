@@ -116,7 +116,7 @@ namespace TalneNex.K1324PM1U
 					(p, i) => new PinState
 					{
 						Pin = p,
-						State = (number & (1 << i)) > 0,
+						State = (number & (1 << (PinCount - 1 - i))) > 0,
 						Index = PinCount - (1 + i),
 						Modifier = -0.25 * (int)Math.Pow(2, PinCount - 1 - i)
 					}
