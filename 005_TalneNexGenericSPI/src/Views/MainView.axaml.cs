@@ -12,16 +12,4 @@ public partial class MainView : UserControl
     {
         InitializeComponent();
     }
-
-    /// <summary>
-    /// Passing false skips loading the XAML, leaving the control without its markup-defined
-    /// content.
-    /// </summary>
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if (loadXaml)
-        {
-            AvaloniaXamlLoader.Load(this);
-        }
-    }
 }
