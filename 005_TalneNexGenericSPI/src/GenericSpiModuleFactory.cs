@@ -8,12 +8,12 @@ namespace TalneNex.GenericSPI;
 
 
 [Export(typeof(ModuleFactory))]
-[ModuleMetadata(Title = "SPI общего назначения", KitPartCategory = "Отладка", KitPartNumber = "", Manufacturer = "", ManufacturerPartNumber = "", InterfaceType = InterfaceType.SPI)]
+[ModuleMetadata(Title = "SPI общего назначения", KitPartCategory = "Отладка", KitPartNumber = "", Manufacturer = "", ManufacturerPartNumber = "", InterfaceType = InterfaceType.Spi)]
 public class GenericSPIModuleFactory : ModuleFactory
 {
     /// <summary>
     /// The cast assumes the host passes SPI options for modules whose metadata declares
-    /// InterfaceType.SPI; any other options type throws InvalidCastException.
+    /// InterfaceType.Spi; any other options type throws InvalidCastException.
     /// </summary>
     public override GenericSPIModule CreateInstance(IServiceProvider serviceProvider, DeviceOptions deviceOptions)
         => new(serviceProvider, (SpiDeviceOptions)deviceOptions);
