@@ -160,9 +160,9 @@ namespace TalneNex.GenericSPI.ViewModels
         [RelayCommand]
         private void WriteFullDuplex()
         {
-            // The reply is as long as the data sent, one byte per two hex digits: "DEAD" gives 2
-            // bytes.
-            Span<byte> responce = new byte[HexWriteValue.Length/2];
+            // The reply is as long as the data sent, one byte per two hex digits rounded up: "DEAD"
+            // gives 2 bytes, "1F4" too.
+            Span<byte> responce = new byte[(HexWriteValue.Length + 1)/2];
 
             _spi.TransferFullDuplex(ConvertStringToByteSpan(HexWriteValue), responce);
             // Setting the hex reply runs its observer, which fills the binary, decimal and
@@ -175,7 +175,7 @@ namespace TalneNex.GenericSPI.ViewModels
         {
             // The read field sets both the reply length and the buffer's starting bytes, e.g.
             // "BEEF" gives 2 bytes that start as 0xBE, 0xEF.
-            Span<byte> responce = new byte[HexReadValue.Length/2];
+            Span<byte> responce = new byte[(HexReadValue.Length + 1)/2];
             ConvertStringToByteSpan(HexReadValue).CopyTo(responce);
 
             _spi.WriteThenRead(ConvertStringToByteSpan(HexWriteValue), responce);
