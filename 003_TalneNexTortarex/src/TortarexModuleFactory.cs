@@ -9,7 +9,7 @@ namespace TalneNex.Tortarex
     /// catalogue.
     /// </summary>
     [Export(typeof(ModuleFactory))]
-    [ModuleMetadata(Title = "AD7124-8", KitPartCategory = "АЦП", KitPartNumber = "AD7124-8", Manufacturer = "Analog Devices", ManufacturerPartNumber = "AD7124-8", InterfaceType = InterfaceType.SPI)]
+    [ModuleMetadata(Title = "AD7124-8", KitPartCategory = "АЦП", KitPartNumber = "AD7124-8", Manufacturer = "Analog Devices", ManufacturerPartNumber = "AD7124-8", InterfaceType = InterfaceType.Spi)]
     public class TortarexModuleFactory : ModuleFactory
     {
         public TortarexModuleFactory() { }

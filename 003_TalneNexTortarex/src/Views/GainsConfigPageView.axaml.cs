@@ -13,13 +13,4 @@ public partial class GainsConfigPageView : UserControl
     /// Конструктор интерфейса конфигурации коэффициентов усиления
     /// </summary>
     public GainsConfigPageView() => InitializeComponent();
-
-    /// <inheritdoc/>
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if (loadXaml)
-        {
-            AvaloniaXamlLoader.Load(this);
-        }
-    }
 }
