@@ -11,10 +11,8 @@ using Core.Utils;
 
 public partial class FilterConfigPageVM : ViewModelBase
 {
-    [ExcludeFromCodeCoverage]
     public static readonly EnumElementInfo<FilterTypes>[] FilterTypeElements = EnumHelper.Get<FilterTypes>();
 
-    [ExcludeFromCodeCoverage]
     public static readonly EnumElementInfo<PostFilterTypes>[] PostFilterTypeElements =
         EnumHelper.Get<PostFilterTypes>();
 

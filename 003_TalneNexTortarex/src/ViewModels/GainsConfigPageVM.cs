@@ -45,7 +45,6 @@ public partial class GainsConfigPageVM(
         }
     }
 
-    [ExcludeFromCodeCoverage]
     public static readonly GainNumberBoxValueConverter GainNumberBoxValueConverterInstance = new();
 
     [RelayCommand]

@@ -24,10 +24,9 @@ public partial class GeneralConfigPageVM(
     public GeneralAdcSettings GeneralAdcSettings { get; } = deviceState.General;
 
     /// <summary>
-    /// Starts at full power regardless of the model; PowerMode reads this field, not
-    /// GeneralAdcSettings.
+    /// Starts at the model's power mode; PowerMode reads this field, not GeneralAdcSettings.
     /// </summary>
-    private EnumElementInfo<PowerModes> _powerMode = EnumHelper.Get(PowerModes.FullPowerMode);
+    private EnumElementInfo<PowerModes> _powerMode = EnumHelper.Get(deviceState.General.PowerMode);
 
     public EnumElementInfo<PowerModes> PowerMode
     {
