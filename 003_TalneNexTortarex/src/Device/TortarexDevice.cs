@@ -25,10 +25,10 @@ public class TortarexDevice(ISpiDevice spi) : ITortarexDevice
     private const uint StandbyMode = 2;
 
     /// <summary>
-    /// Longer than the slowest conversion: FS 2047 with sinc4 after a channel switch in low power
-    /// mode takes about 3.4 s.
+    /// Longer than the slowest conversion: FS 2047 with a fast settling filter in low or mid power
+    /// mode takes about 9.4 s.
     /// </summary>
-    private static readonly TimeSpan ReadyTimeout = TimeSpan.FromSeconds(5);
+    private static readonly TimeSpan ReadyTimeout = TimeSpan.FromSeconds(15);
 
     private readonly GainRegister[] _gains = new GainRegister[8];
 
