@@ -40,31 +40,31 @@ public partial class BlockUIVM : ViewModelBase, IDisposable
     
     [ObservableProperty] private uint _adrValue;
 
-    [ObservableProperty] private uint _dcoff_iValue;
-    [ObservableProperty] private uint _dcoff_qValue;
+    [ObservableProperty] private uint _dcoffiValue;
+    [ObservableProperty] private uint _dcoffqValue;
     [ObservableProperty] private uint _phase_iValue;
     [ObservableProperty] private uint _phase_qValue;
-    [ObservableProperty] private uint _am_qValue;
-    [ObservableProperty] private uint _am_iValue;
-    [ObservableProperty] private uint _lin_rselValue;
-    [ObservableProperty] private uint _lin_cselValue;
-    [ObservableProperty] private bool _bias_sdEnable;
-    [ObservableProperty] private bool _vdet_sdEnable;
-    [ObservableProperty] private bool _clk_enEnable;
-    [ObservableProperty] private bool _if_mode_enEnable;
-    [ObservableProperty] private bool _iq_mode_enEnable;
-    [ObservableProperty] private bool _lo_x2_enEnable;
-    [ObservableProperty] private bool _lo_x1_enEnable;
-    [ObservableProperty] private bool _phase_extEnable;
-    [ObservableProperty] private bool _soft_resetEnable;
-    [ObservableProperty] private bool _adc_enEnable;
-    [ObservableProperty] private bool _adc_clkfreq_selEnable;
-    [ObservableProperty] private bool _st_convEnable;
-    [ObservableProperty] private bool _vtemp_out_enEnable;
-    [ObservableProperty] private bool _vdetout_enEnable;
+    [ObservableProperty] private uint _amqValue;
+    [ObservableProperty] private uint _amiValue;
+    [ObservableProperty] private uint _linrselValue;
+    [ObservableProperty] private uint _lincselValue;
+    [ObservableProperty] private bool _biassdEnable;
+    [ObservableProperty] private bool _vdetsdEnable;
+    [ObservableProperty] private bool _clkenEnable;
+    [ObservableProperty] private bool _ifmodeenEnable;
+    [ObservableProperty] private bool _iqmodeenEnable;
+    [ObservableProperty] private bool _lox2enEnable;
+    [ObservableProperty] private bool _lox1enEnable;
+    [ObservableProperty] private bool _phaseextEnable;
+    [ObservableProperty] private bool _softresetEnable;
+    [ObservableProperty] private bool _adcenEnable;
+    [ObservableProperty] private bool _adcclkfreqselEnable;
+    [ObservableProperty] private bool _stconvEnable;
+    [ObservableProperty] private bool _vtempoutenEnable;
+    [ObservableProperty] private bool _vdetoutenEnable;
     
-    [ObservableProperty] private uint _adc_outValue;
-    [ObservableProperty] private bool _adc_eocValue;
+    [ObservableProperty] private uint _adcoutValue;
+    [ObservableProperty] private bool _adceocValue;
     
     
     
@@ -115,40 +115,45 @@ public partial class BlockUIVM : ViewModelBase, IDisposable
 
         // The initial values are copied by hand because the property mirror below only reacts to
         // later changes.
-        Dcoff_iValue = DeviceState.Register0Settings.DcoffiValue;
-        Dcoff_qValue = DeviceState.Register1Settings.DcoffqValue;
+        DcoffiValue = DeviceState.Register0Settings.DcoffiValue;
+        DcoffqValue = DeviceState.Register1Settings.DcoffqValue;
         
         Phase_iValue = DeviceState.Register2Settings.Phase_iValue;
         Phase_qValue = DeviceState.Register2Settings.Phase_qValue;
 
-        Am_qValue = DeviceState.Register3Settings.AmqValue;
-        Am_iValue = DeviceState.Register3Settings.AmiValue;
+        AmqValue = DeviceState.Register3Settings.AmqValue;
+        AmiValue = DeviceState.Register3Settings.AmiValue;
         
-        Lin_rselValue = DeviceState.Register4Settings.LinrselValue;
+        LinrselValue = DeviceState.Register4Settings.LinrselValue;
 
-        Lin_cselValue = DeviceState.Register5Settings.LincselValue;
+        LincselValue = DeviceState.Register5Settings.LincselValue;
 
-        Bias_sdEnable = DeviceState.Register6Settings.BiassdEnable;
-        Vdet_sdEnable = DeviceState.Register6Settings.VdetsdEnable;
-        Clk_enEnable = DeviceState.Register6Settings.ClkenEnable;
-        If_mode_enEnable = DeviceState.Register6Settings.IfmodeenEnable;
-        Iq_mode_enEnable = DeviceState.Register6Settings.IqmodeenEnable;
-        Lo_x2_enEnable = DeviceState.Register6Settings.Lox2enEnable;
-        Lo_x1_enEnable = DeviceState.Register6Settings.Lox1enEnable;
-        Phase_extEnable = DeviceState.Register6Settings.PhaseextEnable;
+        BiassdEnable = DeviceState.Register6Settings.BiassdEnable;
+        VdetsdEnable = DeviceState.Register6Settings.VdetsdEnable;
+        ClkenEnable = DeviceState.Register6Settings.ClkenEnable;
+        IfmodeenEnable = DeviceState.Register6Settings.IfmodeenEnable;
+        IqmodeenEnable = DeviceState.Register6Settings.IqmodeenEnable;
+        Lox2enEnable = DeviceState.Register6Settings.Lox2enEnable;
+        Lox1enEnable = DeviceState.Register6Settings.Lox1enEnable;
+        PhaseextEnable = DeviceState.Register6Settings.PhaseextEnable;
 
-        Soft_resetEnable = DeviceState.Register7Settings.SoftresetEnable;
-        Adc_enEnable = DeviceState.Register7Settings.AdcenEnable;
-        Adc_clkfreq_selEnable = DeviceState.Register7Settings.AdcclkfreqselEnable;
-        St_convEnable = DeviceState.Register7Settings.StconvEnable;
-        Vtemp_out_enEnable = DeviceState.Register7Settings.VtempoutenEnable;
-        Vdetout_enEnable = DeviceState.Register7Settings.VdetoutenEnable;
+        SoftresetEnable = DeviceState.Register7Settings.SoftresetEnable;
+        AdcenEnable = DeviceState.Register7Settings.AdcenEnable;
+        AdcclkfreqselEnable = DeviceState.Register7Settings.AdcclkfreqselEnable;
+        StconvEnable = DeviceState.Register7Settings.StconvEnable;
+        VtempoutenEnable = DeviceState.Register7Settings.VtempoutenEnable;
+        VdetoutenEnable = DeviceState.Register7Settings.VdetoutenEnable;
         
-        Adc_outValue = DeviceState.Register8Settings.AdcoutValue;
-        Adc_eocValue = DeviceState.Register9Settings.AdceocValue;
+        AdcoutValue = DeviceState.Register8Settings.AdcoutValue;
+        AdceocValue = DeviceState.Register9Settings.AdceocValue;
         
         foreach (ObservableObject register in _registerList)
             SubscribeToAllPropertyChanges(register, _disposable);
+
+        _checkTimer = new System.Timers.Timer(100);
+        _checkTimer.Elapsed += Check9Register;
+        _timeoutTimer = new System.Timers.Timer(1000) { AutoReset = false };
+        _timeoutTimer.Elapsed += TimeoutCallback;
     }
 
     public DeviceState DeviceState { get; }
@@ -269,6 +274,15 @@ public partial class BlockUIVM : ViewModelBase, IDisposable
         {
             _device.Write(register.ToRegister());
         }
+
+        // A write with ST_CONV set starts a conversion: poll register 9 until its end or the timeout.
+        if (DeviceState.Register7Settings.StconvEnable)
+        {
+            DeviceState.Register9Settings.AdceocValue = false;
+            resetEvent.Reset();
+            _timeoutTimer!.Start();
+            _checkTimer!.Start();
+        }
     }
     
     /// <summary>
@@ -351,6 +365,8 @@ public partial class BlockUIVM : ViewModelBase, IDisposable
     {
         _disposable.Dispose();
         _autoWriteThrottleDispatcher?.Dispose();
+        _checkTimer?.Dispose();
+        _timeoutTimer?.Dispose();
 
         // Detaching here covers the case where AutoWrite was still on at disposal. Removing a
         // handler that was never attached has no effect.
