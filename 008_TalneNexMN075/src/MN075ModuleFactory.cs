@@ -18,7 +18,7 @@ namespace TalneNex.MN075
 {
 	[Export(typeof(ModuleFactory))]
 	[ModuleMetadata(Title = "1367МН075", KitPartCategory = "Микросхемы интегральные", KitPartNumber = "PS-1367МН075-0805",
-	    Manufacturer = "ОАО «НИИМА «ПРОГРЕСС»", ManufacturerPartNumber = "1367МН075", InterfaceType = InterfaceType.SPI)]
+	    Manufacturer = "ОАО «НИИМА «ПРОГРЕСС»", ManufacturerPartNumber = "1367МН075", InterfaceType = InterfaceType.Spi)]
 	public class MN075ModuleFactory : ModuleFactory
 	{
         public override MN075Module CreateInstance(IServiceProvider serviceProvider, DeviceOptions deviceOptions)

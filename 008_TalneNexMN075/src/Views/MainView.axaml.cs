@@ -1,6 +1,5 @@
 using Avalonia.Controls;
 using TalneNex.Core.Controls;
-using TalneNex.Core.Extensions;
 using TalneNex.Core.Utils;
 using TalneNex.MN075.Device;
 using TalneNex.MN075.ViewModels;
