@@ -4,7 +4,6 @@ using TalneNex.Core;
 using TalneNex.Core.Services;
 using TalneNex.SYNTV1.Device;
 using TalneNex.SYNTV1.ViewModels;
-using TalneNex.SYNTV1.Widgets.Views;
 using System.ComponentModel.Composition;
 using System.Device.Gpio;
 using System.Device.Spi;
@@ -20,7 +19,7 @@ namespace TalneNex.SYNTV1
         KitPartNumber = "010i2",
         Manufacturer = "Пример",
         ManufacturerPartNumber = "010i2",
-        InterfaceType = InterfaceType.SpiDevice)]
+        InterfaceType = InterfaceType.Spi)]
     public class SYNTV1ModuleFactory : ModuleFactory
     {
         public override SYNTV1Module CreateInstance(IServiceProvider serviceProvider, DeviceOptions deviceOptions)
