@@ -1,10 +1,14 @@
 namespace RegisterFactoryLibrary.DataSegments;
 
+using System.Text.Json.Serialization;
+using CommunityToolkit.Mvvm.ComponentModel;
+
 /// <summary>
 /// Single-bit field; its width is always 1 regardless of how the value changes.
 /// </summary>
-public class BoolDataSegment : IDataSegment
+public class BoolDataSegment : ObservableObject, IDataSegment
 {
+    [JsonIgnore]
     public object Value
     {
         get
@@ -15,6 +19,7 @@ public class BoolDataSegment : IDataSegment
         {
             // Throws InvalidCastException for anything but a boxed bool, including null.
             BoolValue = (bool)value;
+            OnPropertyChanged();
         }
     }
 
@@ -22,9 +27,9 @@ public class BoolDataSegment : IDataSegment
 
     public bool BoolValue { get; set; }
 
-    public BoolDataSegment(bool value)
+    public BoolDataSegment(bool boolValue)
     {
-        BoolValue = value;
+        BoolValue = boolValue;
         _bitLength = 1;
     }
 

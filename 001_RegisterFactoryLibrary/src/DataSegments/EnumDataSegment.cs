@@ -3,11 +3,12 @@ using System.Linq;
 namespace RegisterFactoryLibrary.DataSegments;
 
 using RegisterFactoryLibrary.Converters;
+using CommunityToolkit.Mvvm.ComponentModel;
 
 /// <summary>
 /// Enum field stored in a caller-chosen bit width; only the lowest bitLength bits are emitted.
 /// </summary>
-public class EnumDataSegment<T> : IDataSegment
+public class EnumDataSegment<T> : ObservableObject, IDataSegment
     where T : Enum
 {
     public object Value
@@ -20,6 +21,7 @@ public class EnumDataSegment<T> : IDataSegment
         {
             // Requires a boxed T; a different enum type or a plain int throws on the cast.
             EnumValue = (T)value;
+            OnPropertyChanged();
         }
     }
     private int _bitLength;

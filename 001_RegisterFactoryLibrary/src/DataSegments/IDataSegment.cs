@@ -1,9 +1,15 @@
 namespace RegisterFactoryLibrary.DataSegments;
 
+using System.ComponentModel;
+using System.Text.Json.Serialization;
+
 /// <summary>
 /// A named register field that reports its own width and bits and can produce an independent copy.
 /// </summary>
-public interface IDataSegment
+[JsonDerivedType(typeof(UIntDataSegment), "uint")]
+[JsonDerivedType(typeof(BoolDataSegment), "bool")]
+[JsonDerivedType(typeof(IntDataSegment), "int")]
+public interface IDataSegment : INotifyPropertyChanged
 {
     object Value { get; set; }
     int GetBitLength();

@@ -3,12 +3,15 @@ using System.Linq;
 namespace RegisterFactoryLibrary.DataSegments;
 
 using RegisterFactoryLibrary.Converters;
+using System.Text.Json.Serialization;
+using CommunityToolkit.Mvvm.ComponentModel;
 
 /// <summary>
 /// Signed field truncated to its width. For example, -1 at width 4 emits four set bits.
 /// </summary>
-public class IntDataSegment : IDataSegment
+public class IntDataSegment : ObservableObject, IDataSegment
 {
+    [JsonIgnore]
     public object Value
     {
         get
@@ -19,14 +22,16 @@ public class IntDataSegment : IDataSegment
         {
             // Only a boxed int unboxes here; long, short or uint values throw.
             IntValue = (int)value;
+            OnPropertyChanged();
         }
     }
     private int _bitLength;
+    [JsonInclude] private int BitLength => _bitLength;
     public int IntValue { get; set; }
 
-    public IntDataSegment(int value, int bitLength)
+    public IntDataSegment(int intValue, int bitLength)
     {
-        IntValue = value;
+        IntValue = intValue;
         _bitLength = bitLength;
     }
     public int GetBitLength() => _bitLength;

@@ -3,12 +3,15 @@ using System.Linq;
 namespace RegisterFactoryLibrary.DataSegments;
 
 using RegisterFactoryLibrary.Converters;
+using System.Text.Json.Serialization;
+using CommunityToolkit.Mvvm.ComponentModel;
 
 /// <summary>
 /// Unsigned field truncated to its width.
 /// </summary>
-public class UIntDataSegment : IDataSegment
+public class UIntDataSegment : ObservableObject, IDataSegment
 {
+    [JsonIgnore]
     public object Value
     {
         get
@@ -36,14 +39,16 @@ public class UIntDataSegment : IDataSegment
                     // wrapping.
                     throw new InvalidCastException("Value must be of type uint, a positive int, or a decimal in the range [0, uint.MaxValue].");
             }
+            OnPropertyChanged();
         }
     }
     private int _bitLength;
+    [JsonInclude] private int BitLength => _bitLength;
     public uint UIntValue { get; set; }
 
-    public UIntDataSegment(uint value, int bitLength)
+    public UIntDataSegment(uint uIntValue, int bitLength)
     {
-        UIntValue = value;
+        UIntValue = uIntValue;
         _bitLength = bitLength;
     }
     public int GetBitLength() => _bitLength;

@@ -19,9 +19,9 @@ public partial class RegisterSettings : ObservableObject, IRegisterSettings
     /// </summary>
     public uint _id { get; private set; }
 
-    public RegisterSettings(uint id)
+    public RegisterSettings(uint _id)
     {
-        _id = id;
+        this._id = _id;
         _segments = new Dictionary<string, IDataSegment>();
     }
 
