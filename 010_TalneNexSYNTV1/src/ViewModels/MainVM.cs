@@ -3,6 +3,7 @@ using System.Reactive.Disposables;
 using System.Reflection;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
+using RegisterFactoryLibrary.DataSegments;
 using RegisterFactoryLibrary.RegisterSettings;
 using TalneNex.Core;
 using TalneNex.Core.Utils;
@@ -24,7 +25,7 @@ public partial class MainVM : ViewModelBase, IDisposable
     /// together.
     /// </summary>
     private readonly WaitingThrottleDispatcher _autoWriteThrottleDispatcher = new(50);
-    private List<IRegisterSettings> _registerList;
+    private List<RegisterSettings> _registerList;
     private bool _autoWrite;
 
     /// <summary>
@@ -70,8 +71,8 @@ public partial class MainVM : ViewModelBase, IDisposable
             {
                 case true:
                 {
-                    foreach (var registerSettings in _registerList)
-                        ((ObservableObject)registerSettings).PropertyChanged += DeviceStateOnPropertyChanged;
+                    foreach (var segment in _registerList.SelectMany(r => r.Segments.Values))
+                        segment.PropertyChanged += DeviceStateOnPropertyChanged;
                     // On enabling, all four registers are pushed once so the chip matches the
                     // current settings before single-register writes begin.
                     _autoWriteThrottleDispatcher.Throttle(Write);
@@ -79,8 +80,8 @@ public partial class MainVM : ViewModelBase, IDisposable
                 }
                 case false:
                 {
-                    foreach (var registerSettings in _registerList)
-                        ((ObservableObject)registerSettings).PropertyChanged -= DeviceStateOnPropertyChanged;
+                    foreach (var segment in _registerList.SelectMany(r => r.Segments.Values))
+                        segment.PropertyChanged -= DeviceStateOnPropertyChanged;
                     break;
                 }
             }
@@ -92,13 +93,13 @@ public partial class MainVM : ViewModelBase, IDisposable
     }
 
     /// <summary>
-    /// Only the register that raised the change is written. The sender is always one of the four
-    /// settings objects, because only those are subscribed.
+    /// Only the register holding the segment that raised the change is written. The sender is
+    /// always a segment of one of the four settings objects, because only those are subscribed.
     /// </summary>
     private void DeviceStateOnPropertyChanged(object? sender, PropertyChangedEventArgs e)
     {
         _autoWriteThrottleDispatcher.Throttle(() =>
-            Write((IRegisterSettings)sender!));
+            Write(_registerList.First(r => r.Segments.ContainsValue((IDataSegment)sender!))));
     }
 
     /// <summary>
@@ -196,7 +197,7 @@ public partial class MainVM : ViewModelBase, IDisposable
         _disposable.Dispose();
         _autoWriteThrottleDispatcher?.Dispose();
 
-        foreach (var registerSettings in _registerList)
-            ((ObservableObject)registerSettings).PropertyChanged -= DeviceStateOnPropertyChanged;
+        foreach (var segment in _registerList.SelectMany(r => r.Segments.Values))
+            segment.PropertyChanged -= DeviceStateOnPropertyChanged;
     }
 }
