@@ -15,7 +15,7 @@ namespace TalneNex.PL1U;
     KitPartNumber = "PS-К1324ПЛ1У-0805",
     Manufacturer = "ООО «ИПК «Электрон-Маш»",
     ManufacturerPartNumber = "К1324ПЛ1У",
-    InterfaceType = InterfaceType.SPI
+    InterfaceType = InterfaceType.Spi
 )]
 public class PL1UModuleFactory : ModuleFactory
 {

@@ -12,21 +12,10 @@ using Avalonia.Svg.Skia;
 
 namespace TalneNex.PL1U.Views;
 
-public class BlockUiMainView : UserControl
+public partial class BlockUiMainView : UserControl
 {
     public BlockUiMainView()
     {
         InitializeComponent();
-    }
-    /// <summary>
-    /// Passing false skips loading the XAML, leaving the view empty, since the signal chain, write
-    /// controls and numpad are declared there.
-    /// </summary>
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if (loadXaml)
-        {
-            AvaloniaXamlLoader.Load(this);
-        }
     }
 }
