@@ -1,6 +1,6 @@
 // STAND-IN for the control board, which this machine does not have. Not the board's firmware or
 // driver: pins and buses live in memory so the program can run. Every pin write and SPI transfer
-// is recorded in StandInBoard.Log (and printed), in the order the program made them.
+// is recorded in StandInBoard (and printed), in the order the program made them.
 using System.Device.Gpio;
 using System.Device.Spi;
 
@@ -8,19 +8,35 @@ namespace ControlBoard;
 
 public static class StandInBoard
 {
-    private static readonly List<string> _log = [];
+    private const int Kept = 100_000;
+    private static readonly Queue<string> _log = [];
+    private static long _count;
 
     /// <summary>
-    /// "GPIO 5 Low", "SPI 0 write 0A0B", ... in the order they happened.
+    /// How many entries were ever recorded.
     /// </summary>
-    public static IReadOnlyList<string> Log
+    public static long Count
     {
-        get { lock (_log) return _log.ToArray(); }
+        get { lock (_log) return _count; }
+    }
+
+    /// <summary>
+    /// "GPIO 5 Low", "SPI 0 write 0A0B", ... recorded after the first <paramref name="count"/>, in
+    /// the order they happened (only the newest entries are kept).
+    /// </summary>
+    public static string[] Since(long count)
+    {
+        lock (_log) return _log.Skip((int)Math.Max(0, count - (_count - _log.Count))).ToArray();
     }
 
     internal static void Record(string entry)
     {
-        lock (_log) _log.Add(entry);
+        lock (_log)
+        {
+            _log.Enqueue(entry);
+            _count++;
+            if (_log.Count > Kept) _log.Dequeue();
+        }
         Console.WriteLine("[stand-in board] " + entry);
     }
 }

@@ -28,6 +28,8 @@ public static class TestProgram
     public static async Task<ServiceProvider> Start(string? configurationJson = null, string? path = null)
     {
         Environment.SetEnvironmentVariable("TALNENEX_BOARD", "stand-in");
+        // Window view models of programs started before stay registered for messages.
+        CommunityToolkit.Mvvm.Messaging.WeakReferenceMessenger.Default.Reset();
         path ??= Path.Combine(Path.GetTempPath(), $"talnenex-{Guid.NewGuid()}.json");
         if (configurationJson is not null) File.WriteAllText(path, configurationJson);
         var services = App.CreateServices(path);
@@ -74,8 +76,8 @@ public static class TestProgram
     /// </summary>
     public static Func<string[]> WatchBoard()
     {
-        var start = ControlBoard.StandInBoard.Log.Count;
-        return () => ControlBoard.StandInBoard.Log.Skip(start).ToArray();
+        var start = ControlBoard.StandInBoard.Count;
+        return () => ControlBoard.StandInBoard.Since(start);
     }
 
     public static JsonElement Json(string text) => JsonDocument.Parse(text).RootElement;
