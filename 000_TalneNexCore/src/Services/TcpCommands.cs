@@ -27,12 +27,12 @@ public abstract class CommandHandlerBase<TResponse>
             if (name.EndsWith(' '))
             {
                 if (!message.StartsWith(name, StringComparison.Ordinal)) continue;
-                response = (TResponse?)method.Invoke(this, [message[name.Length..]]);
+                response = (TResponse?)method.Invoke(this, BindingFlags.DoNotWrapExceptions, null, [message[name.Length..]], null);
                 return true;
             }
 
             if (message != name) continue;
-            response = (TResponse?)method.Invoke(this, null);
+            response = (TResponse?)method.Invoke(this, BindingFlags.DoNotWrapExceptions, null, null, null);
             return true;
         }
 
