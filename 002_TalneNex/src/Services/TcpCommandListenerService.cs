@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using System.Text;
+using Avalonia.Threading;
 using TalneNex.Core;
 using TalneNex.Core.Services;
 using TalneNex.Core.Utils;
@@ -106,8 +107,9 @@ public class TcpCommandListenerService : IDisposable, INotifyPropertyChanged, IT
                 {
                     token.ThrowIfCancellationRequested();
 
-                    // Читаем префикс
-                    var prefixByte = stream.ReadByte();
+                    // Читаем префикс (асинхронно, чтобы Stop не ждал молчащего клиента)
+                    var prefixBuffer = new byte[1];
+                    var prefixByte = await stream.ReadAsync(prefixBuffer, token) is 1 ? prefixBuffer[0] : -1;
                     // #+ - Отключился. Выходим
                     if (prefixByte == -1)
                         break;
@@ -118,7 +120,7 @@ public class TcpCommandListenerService : IDisposable, INotifyPropertyChanged, IT
                     int length;
                     {
                         var lengthBytes = new byte[4];
-                        var lengthRead = await stream.ReadAsync(lengthBytes, token);
+                        var lengthRead = await stream.ReadAtLeastAsync(lengthBytes, 4, false, token);
                         if (lengthRead is 4) length = BinaryPrimitives.ReadInt32BigEndian(lengthBytes);
                         // #! - Не удалось считать длину
                         else continue; // while (client.Connected)
@@ -146,10 +148,10 @@ public class TcpCommandListenerService : IDisposable, INotifyPropertyChanged, IT
                     byte[]? result;
                     {
                         dataString = Encoding.UTF8.GetString(data.ToArray());
-                        // Обработка
+                        // Обработка в UI потоке: комманды меняют список модулей, привязанный к экранам
                         try
                         {
-                            result = _tcpCommandHandler.Handle(dataString);
+                            result = await Dispatcher.UIThread.InvokeAsync(() => _tcpCommandHandler.Handle(dataString));
                         }
                         catch (Exception e)
                         {

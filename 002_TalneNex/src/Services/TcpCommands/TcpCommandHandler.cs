@@ -43,7 +43,7 @@ public partial class TcpCommandHandler(ModulesContainer modulesContainer, IAvail
             {
                 // Strips the leading '@' so the rest matches Module.Reference; ">@abc x" looks up
                 // "abc".
-                moduleReference = moduleReference[1..];
+                moduleReference = moduleReference.TrimStart('@');
 
                 module = modulesContainer.Modules
                     .FirstOrDefault(m => m.Reference == moduleReference);
@@ -301,8 +301,7 @@ public partial class TcpCommandHandler(ModulesContainer modulesContainer, IAvail
         // nothing.
         if (!TryParseModuleReferences(references, out var modules, out var errorResult)) return errorResult;
 
-        // For "*" this iterates modulesContainer.Modules itself, which Remove may be modifying
-        // during the loop.
+        // For "*" this iterates a copy of modulesContainer.Modules, from which Remove deletes.
         foreach (var module in modules)
         {
             modulesContainer.Remove(module);
@@ -340,7 +339,7 @@ public partial class TcpCommandHandler(ModulesContainer modulesContainer, IAvail
 
         if (references == "*")
         {
-            modules = modulesContainer.Modules;
+            modules = modulesContainer.Modules.ToList();
             return true;
         }
 
