@@ -14,6 +14,11 @@ namespace TalneNex.Core.Controls;
 /// </summary>
 public class NumberBox : NumericUpDown
 {
+    /// <summary>
+    /// Steps by a whole 1, so whole numbers stay shown without decimals.
+    /// </summary>
+    public NumberBox() => Increment = 1m;
+
     protected override Type StyleKeyOverride => typeof(NumericUpDown);
 }
 
