@@ -15,9 +15,14 @@ namespace TalneNex.Core.Controls;
 public class NumberBox : NumericUpDown
 {
     /// <summary>
-    /// Steps by a whole 1, so whole numbers stay shown without decimals.
+    /// Steps by a whole 1, so whole numbers stay shown without decimals; a value typed past a
+    /// bound is clamped to it.
     /// </summary>
-    public NumberBox() => Increment = 1m;
+    public NumberBox()
+    {
+        Increment = 1m;
+        ClipValueToMinMax = true;
+    }
 
     protected override Type StyleKeyOverride => typeof(NumericUpDown);
 }
