@@ -197,7 +197,7 @@ public class ModulesContainer : INotifyPropertyChanged
 
         var modulesCollection = result.Select(m =>
         {
-            m.OnModuleCreated.Invoke(m.module);
+            if (m.module.Enabled) m.OnModuleCreated.Invoke(m.module);
             return m.module;
         }).ToArray();
 
@@ -227,7 +227,7 @@ public class ModulesContainer : INotifyPropertyChanged
                     var newModule = CreateModule(moduleInfo, data);
                     if (data.Data is not null) newModule.Instance?.LoadData(data.Data.Value);
                     modules.Add(newModule);
-                    actions.Add(() => onSuccess!(newModule));
+                    if (newModule.Enabled) actions.Add(() => onSuccess!(newModule));
                 }
                 catch (Exception e)
                 {
@@ -241,7 +241,8 @@ public class ModulesContainer : INotifyPropertyChanged
         }
 
         // Resources are claimed only after every saved module has been built, so a module that
-        // fails to build never marks an SPI pin, I2C address or GPIO pin as used.
+        // fails to build never marks an SPI pin, I2C address or GPIO pin as used; a disabled module
+        // claims them when it is enabled.
         foreach (var action in actions) action();
 
         // Resolves duplicate references inside the loaded batch: the earlier module keeps its
@@ -506,12 +507,12 @@ public class ModulesContainer : INotifyPropertyChanged
             throw;
         }
 
-        // The options must be set first: RemoveModuleDeviceOptionsFromUsed reads
-        // module.DeviceOptions, so it unregisters the module from the new options, not the old
-        // ones.
+        // The old claims are released first: RemoveModuleDeviceOptionsFromUsed reads
+        // module.DeviceOptions, so it must still hold the old options.
+        RemoveModuleDeviceOptionsFromUsed(module);
+
         module.DeviceOptions = newDeviceOptions;
 
-        RemoveModuleDeviceOptionsFromUsed(module);
         AddModuleDeviceOptionsToUsed(module);
 
         module.Instance = newInstance;
