@@ -111,7 +111,8 @@ public class ParallelDeviceFactory(GpioController gpioController) : IParallelDev
 
         public void Dispose()
         {
-            foreach (var pin in Pins) gpioController.ClosePin(pin.PinNumber);
+            foreach (var pin in Pins)
+                if (gpioController.IsPinOpen(pin.PinNumber)) gpioController.ClosePin(pin.PinNumber);
         }
     }
 }
