@@ -31,8 +31,6 @@ public class ScreensTests
 
     private async Task<ServiceProvider> Start(string? configurationJson = null)
     {
-        // Windows of earlier tests must not answer this test's navigation messages.
-        WeakReferenceMessenger.Default.Reset();
         _services = await TestProgram.Start(configurationJson);
         _window = _services.GetRequiredService<MainWindowViewModel>();
         return _services;
