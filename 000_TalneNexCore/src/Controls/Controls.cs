@@ -78,7 +78,8 @@ public class RelativeCanvas : Panel
 
 /// <summary>
 /// An on-screen numeric keypad: its keys type into the focused text box inside ParentControl,
-/// unless that box has Numpad.NumpadDisabled set.
+/// unless that box has Numpad.NumpadDisabled set. A read-only NumberBox takes its keys (the numpad
+/// is how such a box is entered); other read-only boxes do not.
 /// </summary>
 public class Numpad : UserControl
 {
@@ -122,7 +123,7 @@ public class Numpad : UserControl
         if (TopLevel.GetTopLevel(this)?.FocusManager?.GetFocusedElement() is not TextBox box) return;
         if (ParentControl is not null && !ParentControl.IsVisualAncestorOf(box)) return;
         if (box.GetSelfAndVisualAncestors().OfType<Control>().Any(GetNumpadDisabled)) return;
-        if (box.IsReadOnly) return;
+        if (box.IsReadOnly && box.TemplatedParent is not NumberBox) return;
 
         var text = box.Text ?? "";
         var start = Math.Min(box.SelectionStart, box.SelectionEnd);
