@@ -65,7 +65,7 @@ public class RelativeCanvas : Panel
     {
         var size = new Size(double.IsInfinity(availableSize.Width) ? 0 : availableSize.Width,
             double.IsInfinity(availableSize.Height) ? 0 : availableSize.Height);
-        foreach (var child in Children) child.Measure(GetRect(child, size).Size);
+        foreach (var child in Children) child.Measure(GetRect(child, availableSize).Size);
         return size;
     }
 
