@@ -18,6 +18,8 @@ namespace TalneNex.Tests;
 public static class TestProgram
 {
     private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<IServiceProvider, string> Paths = new();
+    private static readonly List<ModulesContainer> Started = [];
+    private static readonly AsyncLocal<object?> InTest = new();
 
     public static AppBuilder BuildAvaloniaApp() => AppBuilder.Configure<App>().UseHeadless(new AvaloniaHeadlessPlatformOptions());
 
@@ -27,6 +29,15 @@ public static class TestProgram
     /// </summary>
     public static async Task<ServiceProvider> Start(string? configurationJson = null, string? path = null)
     {
+        // At a test's first start the modules of earlier tests' programs stop, so their timers and
+        // loops no longer reach the board.
+        if (InTest.Value is null)
+        {
+            foreach (var module in Started.SelectMany(c => c.Modules ?? []).ToArray())
+                try { (module.Instance as IDisposable)?.Dispose(); } catch (ObjectDisposedException) { }
+            Started.Clear();
+            InTest.Value = new object();
+        }
         Environment.SetEnvironmentVariable("TALNENEX_BOARD", "stand-in");
         // Window view models of programs started before stay registered for messages.
         CommunityToolkit.Mvvm.Messaging.WeakReferenceMessenger.Default.Reset();
@@ -35,6 +46,7 @@ public static class TestProgram
         var services = App.CreateServices(path);
         Paths.Add(services, path);
         App.CreateMainWindow(services);
+        Started.Add(services.GetRequiredService<ModulesContainer>());
         await services.GetRequiredService<ModulesContainer>().Task;
         Dispatcher.UIThread.RunJobs();
         return services;
