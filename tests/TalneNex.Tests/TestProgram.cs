@@ -39,6 +39,7 @@ public static class TestProgram
             InTest.Value = new object();
         }
         Environment.SetEnvironmentVariable("TALNENEX_BOARD", "stand-in");
+        Environment.SetEnvironmentVariable("TALNENEX_ROUTE_PROBE", "127.0.0.1");
         // Window view models of programs started before stay registered for messages.
         CommunityToolkit.Mvvm.Messaging.WeakReferenceMessenger.Default.Reset();
         path ??= Path.Combine(Path.GetTempPath(), $"talnenex-{Guid.NewGuid()}.json");

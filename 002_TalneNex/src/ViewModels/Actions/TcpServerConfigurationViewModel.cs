@@ -81,10 +81,10 @@ public partial class TcpServerConfigurationViewModel : ViewModelBase
         try
         {
             // Connecting a UDP socket sends nothing. It only makes the OS choose the local
-            // interface that routes to that public address, and its IPv4 address is read back. Any
-            // failure, such as no network, yields null.
+            // interface that routes to that address (TALNENEX_ROUTE_PROBE, else a public one), and
+            // its IPv4 address is read back. Any failure, such as no network, yields null.
             using var socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.IP);
-            socket.Connect("8.8.8.8", 65530);
+            socket.Connect(Environment.GetEnvironmentVariable("TALNENEX_ROUTE_PROBE") ?? "8.8.8.8", 65530);
             var endPoint = socket.LocalEndPoint as IPEndPoint;
             localIPAddress = endPoint?.Address;
         }
