@@ -8,7 +8,7 @@ namespace ControlBoard;
 
 public static class StandInBoard
 {
-    private const int Kept = 100_000;
+    private const int Kept = 1_000_000;
     private static readonly Queue<string> _log = [];
     private static long _count;
 
