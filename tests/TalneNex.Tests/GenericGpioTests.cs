@@ -6,37 +6,9 @@ using Microsoft.Extensions.DependencyInjection;
 using TalneNex.Core;
 using TalneNex.GenericGpio;
 using TalneNex.Services;
+using static TalneNex.Tests.TestProgram;
 
 namespace TalneNex.Tests;
-
-/// <summary>
-/// A module's own screen, shown as the modules page shows it; its buttons pressed by their label.
-/// </summary>
-internal static class ModuleScreen
-{
-    public static T Open<T>(Module module, out Control view)
-    {
-        view = module.Instance!.Control;
-        new Window { Content = view }.Show();
-        return (T)view.DataContext!;
-    }
-
-    public static void Press(Control view, string label)
-    {
-        var button = view.GetVisualDescendants().OfType<Button>()
-            .Single(b => b.GetVisualDescendants().OfType<TextBlock>().Any(t => t.Text == label));
-        button.Command!.Execute(button.CommandParameter);
-    }
-
-    public static async Task Until(Func<bool> done)
-    {
-        for (var i = 0; i < 100 && !done(); i++)
-        {
-            await Task.Delay(50);
-            Dispatcher.UIThread.RunJobs();
-        }
-    }
-}
 
 public class GenericGpioTests
 {
@@ -44,7 +16,7 @@ public class GenericGpioTests
     public async Task Number_and_pin_checkboxes_follow_each_other_and_a_number_above_the_maximum_is_clamped()
     {
         using var services = await TestProgram.Start();
-        var vm = ModuleScreen.Open<GenericGpioVM>(services.AddParallelModule("GenericGpio", 1, 2, 3), out _);
+        var vm = Open<GenericGpioVM>(services.AddParallelModule("GenericGpio", 1, 2, 3), out _);
 
         vm.Number = 100;
         Assert.Equal(7u, vm.Number);
@@ -58,11 +30,11 @@ public class GenericGpioTests
     public async Task Write_drives_exactly_the_ticked_pins()
     {
         using var services = await TestProgram.Start();
-        var vm = ModuleScreen.Open<GenericGpioVM>(services.AddParallelModule("GenericGpio", 1, 2, 3), out var view);
+        var vm = Open<GenericGpioVM>(services.AddParallelModule("GenericGpio", 1, 2, 3), out var view);
         vm.PinsState[0].State = vm.PinsState[1].State = true;
         var board = TestProgram.WatchBoard();
 
-        ModuleScreen.Press(view, "Запись");
+        Press(view, "Запись");
 
         Assert.Equal(["GPIO 4 Low", "GPIO 17 High", "GPIO 18 High"], board());
         Assert.True(vm.PinsWritten);
@@ -74,7 +46,7 @@ public class GenericGpioTests
     public async Task Auto_write_writes_at_once_then_the_newest_number_after_the_set_interval()
     {
         using var services = await TestProgram.Start();
-        var vm = ModuleScreen.Open<GenericGpioVM>(services.AddParallelModule("GenericGpio", 1, 2), out _);
+        var vm = Open<GenericGpioVM>(services.AddParallelModule("GenericGpio", 1, 2), out _);
         vm.AutoWriteMaxRate = 300;
         var board = TestProgram.WatchBoard();
 
@@ -83,7 +55,7 @@ public class GenericGpioTests
         vm.Number = 2;
         Assert.Equal(["GPIO 4 Low", "GPIO 17 Low"], board());
 
-        await ModuleScreen.Until(() => board().Length == 4);
+        await Until(() => board().Length == 4);
         Assert.Equal(["GPIO 4 Low", "GPIO 17 Low", "GPIO 4 Low", "GPIO 17 High"], board());
         Assert.True(vm.PinsWritten);
     }
@@ -92,12 +64,12 @@ public class GenericGpioTests
     public async Task Read_and_auto_read_show_what_the_pins_hold()
     {
         using var services = await TestProgram.Start();
-        var vm = ModuleScreen.Open<GenericGpioVM>(services.AddParallelModule("GenericGpio", 1, 2, 3), out var view);
+        var vm = Open<GenericGpioVM>(services.AddParallelModule("GenericGpio", 1, 2, 3), out var view);
         vm.Number = 6;
         vm.WriteParallel();
         vm.Number = 0;
 
-        ModuleScreen.Press(view, "Чтение");
+        Press(view, "Чтение");
         Assert.Equal(6u, vm.Number);
 
         vm.Number = 3;
@@ -105,7 +77,7 @@ public class GenericGpioTests
         vm.Number = 0;
         vm.AutoReadRate = 20;
         vm.AutoRead = true;
-        await ModuleScreen.Until(() => vm.Number == 3);
+        await Until(() => vm.Number == 3);
         vm.AutoRead = false;
         Assert.Equal(3u, vm.Number);
     }
@@ -114,12 +86,12 @@ public class GenericGpioTests
     public async Task Settings_survive_save_and_restart_and_the_restored_number_drives_the_same_pins()
     {
         var services = await TestProgram.Start();
-        var vm = ModuleScreen.Open<GenericGpioVM>(services.AddParallelModule("GenericGpio", 1, 2, 3), out _);
+        var vm = Open<GenericGpioVM>(services.AddParallelModule("GenericGpio", 1, 2, 3), out _);
         (vm.Number, vm.AutoWriteMaxRate, vm.AutoReadRate, vm.AutoWrite) = (1, 20, 300, true);
 
         using var again = await TestProgram.Restart(services);
         var board = TestProgram.WatchBoard();
-        var restored = ModuleScreen.Open<GenericGpioVM>(again.GetRequiredService<ModulesContainer>().Modules[0], out _);
+        var restored = Open<GenericGpioVM>(again.GetRequiredService<ModulesContainer>().Modules[0], out _);
 
         Assert.Equal((1u, true, 20, 300), (restored.Number, restored.AutoWrite, restored.AutoWriteMaxRate, restored.AutoReadRate));
         Assert.Equal([false, false, true], restored.PinsState.Select(p => p.State));

@@ -4,6 +4,7 @@ using Avalonia.VisualTree;
 using Microsoft.Extensions.DependencyInjection;
 using TalneNex.GenericSPI.ViewModels;
 using TalneNex.Services;
+using static TalneNex.Tests.TestProgram;
 
 namespace TalneNex.Tests;
 
@@ -16,7 +17,7 @@ public class GenericSpiTests
     public async Task A_value_entered_in_one_base_shows_in_the_others_and_characters_outside_the_base_are_dropped()
     {
         using var services = await TestProgram.Start();
-        var vm = ModuleScreen.Open<GenericSPIVM>(services.AddSpiModule(Id), out var view);
+        var vm = Open<GenericSPIVM>(services.AddSpiModule(Id), out var view);
         var write = view.GetVisualDescendants().OfType<TextBox>().Take(3).ToArray(); // hex, binary, decimal
 
         write[2].Text = "500";
@@ -31,10 +32,10 @@ public class GenericSpiTests
     public async Task Write_sends_the_write_value_with_the_le_line_low()
     {
         using var services = await TestProgram.Start();
-        ModuleScreen.Open<GenericSPIVM>(services.AddSpiModule(Id, bus: 0, le: 1), out var view);
+        Open<GenericSPIVM>(services.AddSpiModule(Id, bus: 0, le: 1), out var view);
         var board = TestProgram.WatchBoard();
 
-        ModuleScreen.Press(view, "Запись");
+        Press(view, "Запись");
 
         Assert.Equal(["GPIO 5 Low", "SPI 0 write DEAD", "GPIO 5 High"], board());
     }
@@ -43,11 +44,11 @@ public class GenericSpiTests
     public async Task Write_and_read_fills_the_response_with_what_the_bus_returned_during_the_write()
     {
         using var services = await TestProgram.Start();
-        var vm = ModuleScreen.Open<GenericSPIVM>(services.AddSpiModule(Id), out var view);
+        var vm = Open<GenericSPIVM>(services.AddSpiModule(Id), out var view);
         vm.DecWriteValue = "500";
         var board = TestProgram.WatchBoard();
 
-        ModuleScreen.Press(view, "Запись и чтение");
+        Press(view, "Запись и чтение");
 
         Assert.Equal(["GPIO 5 Low", "SPI 0 write 01F4", "GPIO 5 High"], board());
         Assert.Equal(("1F4", "500", "12"), (vm.HexResponceValue, vm.DecResponceValue, vm.BitsResponceValue));
@@ -57,11 +58,11 @@ public class GenericSpiTests
     public async Task Read_after_write_sends_the_read_value_after_the_write_and_fills_the_response()
     {
         using var services = await TestProgram.Start();
-        var vm = ModuleScreen.Open<GenericSPIVM>(services.AddSpiModule(Id), out var view);
+        var vm = Open<GenericSPIVM>(services.AddSpiModule(Id), out var view);
         vm.HexReadValue = "ABC";
         var board = TestProgram.WatchBoard();
 
-        ModuleScreen.Press(view, "Чтение после записи");
+        Press(view, "Чтение после записи");
 
         Assert.Equal(["GPIO 5 Low", "SPI 0 write DEAD", "SPI 0 write 0ABC", "GPIO 5 High"], board());
         Assert.Equal(("ABC", "2748"), (vm.HexResponceValue, vm.DecResponceValue));
@@ -71,11 +72,11 @@ public class GenericSpiTests
     public async Task Write_and_read_values_survive_save_and_restart()
     {
         var services = await TestProgram.Start();
-        var vm = ModuleScreen.Open<GenericSPIVM>(services.AddSpiModule(Id), out _);
+        var vm = Open<GenericSPIVM>(services.AddSpiModule(Id), out _);
         (vm.DecWriteValue, vm.HexReadValue) = ("4660", "ABC");
 
         using var again = await TestProgram.Restart(services);
-        var restored = ModuleScreen.Open<GenericSPIVM>(again.GetRequiredService<ModulesContainer>().Modules[0], out _);
+        var restored = Open<GenericSPIVM>(again.GetRequiredService<ModulesContainer>().Modules[0], out _);
 
         Assert.Equal(("1234", "4660", "ABC", "2748", "12"),
             (restored.HexWriteValue, restored.DecWriteValue, restored.HexReadValue, restored.DecReadValue, restored.BitsReadValue));

@@ -9,6 +9,7 @@ using TalneNex.Core.Controls;
 using TalneNex.K1324MP10H4.Device;
 using TalneNex.K1324MP10H4.ViewModels;
 using TalneNex.Services;
+using static TalneNex.Tests.TestProgram;
 
 namespace TalneNex.Tests;
 
@@ -16,26 +17,11 @@ public class K1324MP10H4Tests
 {
     private const string Plain = "НЕТ", Block = "К1324МП10Н4-BlockUi";
 
-    private static Control Show(TalneNex.Core.Module module)
-    {
-        var view = module.Instance!.Control;
-        new Window { Content = view }.Show();
-        return view;
-    }
-
     private static T[] All<T>(Control view) => view.GetVisualDescendants().OfType<T>().ToArray();
 
     private static void Click(Control view, string content) => All<Button>(view).Single(b => Equals(b.Content, content)).Command!.Execute(null);
 
     private static CheckBox Check(Control view, string content) => All<CheckBox>(view).Single(c => Equals(c.Content, content));
-
-    private static string[] Frames(Func<string[]> board) => board().Where(l => l.StartsWith("SPI")).Select(l => l[12..]).ToArray();
-
-    private static async Task Settle()
-    {
-        await Task.Delay(300);
-        Dispatcher.UIThread.RunJobs();
-    }
 
     [AvaloniaTheory, InlineData(Plain), InlineData(Block)]
     public async Task Write_sends_registers_0_to_9_with_the_chip_address(string id)
@@ -48,7 +34,7 @@ public class K1324MP10H4Tests
         All<NumberBox>(view)[1].Value = 5;
         Click(view, "Запись");
 
-        Assert.Equal(["0305", "1300", "2300", "3300", "4360", "5300", "6350", "7310", "8300", "9300"], Frames(board));
+        Assert.Equal(["0305", "1300", "2300", "3300", "4360", "5300", "6350", "7310", "8300", "9300"], SpiFrames(board));
     }
 
     [AvaloniaTheory, InlineData(Plain), InlineData(Block)]
@@ -63,7 +49,7 @@ public class K1324MP10H4Tests
         All<NumberBox>(view)[2].Value = 7;
         await Settle();
 
-        Assert.Equal(["0000", "1000", "2000", "3000", "4060", "5000", "6050", "7010", "8000", "9000", "1007"], Frames(board));
+        Assert.Equal(["0000", "1000", "2000", "3000", "4060", "5000", "6050", "7010", "8000", "9000", "1007"], SpiFrames(board));
     }
 
     [AvaloniaFact]
@@ -76,7 +62,7 @@ public class K1324MP10H4Tests
 
         Click(view, "Чтение после записи");
 
-        Assert.Equal(["8042", "9000", "8842"], Frames(board)[^3..]);
+        Assert.Equal(["8042", "9000", "8842"], SpiFrames(board)[^3..]);
         Assert.Contains(All<TextBlock>(view), t => t.Text == "66");
     }
 
@@ -93,7 +79,7 @@ public class K1324MP10H4Tests
         Click(view, "Запись");
         await Settle();
 
-        Assert.Equal(["7018", "8000", "9000", "9800"], Frames(board)[^4..]);
+        Assert.Equal(["7018", "8000", "9000", "9800"], SpiFrames(board)[^4..]);
         Assert.Equal(Colors.LimeGreen, ((ISolidColorBrush)eoc.Fill!).Color);
     }
 

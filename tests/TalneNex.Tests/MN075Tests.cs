@@ -9,19 +9,13 @@ using TalneNex.MN075.Device;
 using TalneNex.MN075.Models;
 using TalneNex.MN075.ViewModels;
 using TalneNex.Services;
+using static TalneNex.Tests.TestProgram;
 
 namespace TalneNex.Tests;
 
 public class MN075Tests
 {
     private const string Id = "PS-1367МН075-0805";
-
-    private static Control Show(Core.Module module)
-    {
-        var view = module.Instance!.Control;
-        new Window { Content = view }.Show();
-        return view;
-    }
 
     private static string[] SpiWrites(Func<string[]> board) => board().Where(l => l.StartsWith("SPI")).ToArray();
 

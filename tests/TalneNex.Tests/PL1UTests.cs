@@ -10,28 +10,13 @@ using TalneNex.PL1U.Device;
 using TalneNex.PL1U.Models;
 using TalneNex.PL1U.ViewModels;
 using TalneNex.Services;
+using static TalneNex.Tests.TestProgram;
 
 namespace TalneNex.Tests;
 
 public class PL1UTests
 {
     private const string Pl1u = "PS-К1324ПЛ1У-0805", BlockUi = "PS-К1324ПЛ1У-0805-BlockUi", Mw = "MW-SYNT01-0908";
-
-    /// <summary>
-    /// The module's screen, shown in a window of its own, and its view model.
-    /// </summary>
-    private static T Open<T>(Core.Module module, out Control view)
-    {
-        view = module.Instance!.Control;
-        new Window { Content = view }.Show();
-        return (T)view.DataContext!;
-    }
-
-    private static async Task Settle()
-    {
-        await Task.Delay(300);
-        Dispatcher.UIThread.RunJobs();
-    }
 
     private static T Reopened<T>(ServiceProvider services) =>
         (T)services.GetRequiredService<ModulesContainer>().Modules[0].Instance!.Control.DataContext!;

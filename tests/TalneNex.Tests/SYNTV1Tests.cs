@@ -6,19 +6,13 @@ using Microsoft.Extensions.DependencyInjection;
 using TalneNex.Core.Controls;
 using TalneNex.Services;
 using TalneNex.SYNTV1;
+using static TalneNex.Tests.TestProgram;
 
 namespace TalneNex.Tests;
 
 public class SYNTV1Tests
 {
     private const string Id = "010i2";
-
-    private static Control Show(Core.Module module)
-    {
-        var view = module.Instance!.Control;
-        new Window { Content = view }.Show();
-        return view;
-    }
 
     private static string[] SpiWrites(Func<string[]> board) => board().Where(l => l.StartsWith("SPI")).ToArray();
 

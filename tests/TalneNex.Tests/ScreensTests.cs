@@ -17,6 +17,7 @@ using TalneNex.ViewModels.Actions;
 using TalneNex.ViewModels.ModuleConfiguration;
 using TalneNex.ViewModels.NewModuleConfiguration;
 using TalneNex.Views;
+using static TalneNex.Tests.TestProgram;
 
 namespace TalneNex.Tests;
 
@@ -39,15 +40,6 @@ public class ScreensTests
     private T Page<T>() => Assert.IsType<T>(_window.CurrentPage);
     private T Overlay<T>() { Run(); return Assert.IsType<T>(_window.Overlay); }
     private static void Run() => Dispatcher.UIThread.RunJobs();
-
-    /// <summary>
-    /// A closed dialog hands the overlay back after a turn through the thread pool.
-    /// </summary>
-    private static async Task Until(Func<bool> done)
-    {
-        for (var i = 0; i < 100 && !done(); i++) { await Task.Delay(10); Run(); }
-        Assert.True(done());
-    }
 
     private static void Send<T>(T message) where T : class => WeakReferenceMessenger.Default.Send(message);
     private ModulesContainer Container => _services.GetRequiredService<ModulesContainer>();

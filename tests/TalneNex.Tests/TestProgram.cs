@@ -1,5 +1,7 @@
 using System.Text.Json;
 using Avalonia;
+using Avalonia.Controls;
+using Avalonia.VisualTree;
 using Avalonia.Headless;
 using Avalonia.Threading;
 using Microsoft.Extensions.DependencyInjection;
@@ -91,6 +93,59 @@ public static class TestProgram
     {
         var start = ControlBoard.StandInBoard.Count;
         return () => ControlBoard.StandInBoard.Since(start);
+    }
+
+    /// <summary>
+    /// The SPI bytes the board recorded, as hex: "SPI 0 write 0A0B" gives "0A0B".
+    /// </summary>
+    public static string[] SpiFrames(Func<string[]> board) => board().Where(e => e.StartsWith("SPI")).Select(e => e[12..]).ToArray();
+
+    /// <summary>
+    /// A module's own screen, shown in a window as the modules page shows it.
+    /// </summary>
+    public static Control Show(Module module)
+    {
+        var view = module.Instance!.Control;
+        new Window { Content = view }.Show();
+        return view;
+    }
+
+    public static T Open<T>(Module module, out Control view)
+    {
+        view = Show(module);
+        return (T)view.DataContext!;
+    }
+
+    /// <summary>
+    /// Presses the button whose label is the given text.
+    /// </summary>
+    public static void Press(Control view, string label)
+    {
+        var button = view.GetVisualDescendants().OfType<Button>()
+            .Single(b => b.GetVisualDescendants().OfType<TextBlock>().Any(t => t.Text == label));
+        button.Command!.Execute(button.CommandParameter);
+    }
+
+    /// <summary>
+    /// Runs the UI thread's work until the condition holds, five seconds at most.
+    /// </summary>
+    public static async Task Until(Func<bool> done)
+    {
+        for (var i = 0; i < 500 && !done(); i++)
+        {
+            await Task.Delay(10);
+            Dispatcher.UIThread.RunJobs();
+        }
+        Assert.True(done());
+    }
+
+    /// <summary>
+    /// Lets throttled writes and timers run.
+    /// </summary>
+    public static async Task Settle()
+    {
+        await Task.Delay(300);
+        Dispatcher.UIThread.RunJobs();
     }
 
     public static JsonElement Json(string text) => JsonDocument.Parse(text).RootElement;

@@ -12,6 +12,7 @@ using TalneNex.Tortarex.Device;
 using TalneNex.Tortarex.Models;
 using TalneNex.Tortarex.ViewModels;
 using TalneNex.Tortarex.Views;
+using static TalneNex.Tests.TestProgram;
 
 namespace TalneNex.Tests;
 
@@ -33,18 +34,6 @@ public class TortarexTests
     {
         ((MainVM)vm.Content).OpenConfigurationCommand.Execute(null);
         return (ConfigVM)vm.Content;
-    }
-
-    private static string[] Spi(Func<string[]> board) => board().Where(e => e.StartsWith("SPI")).Select(e => e[12..]).ToArray();
-
-    private static async Task Until(Func<bool> condition)
-    {
-        for (var i = 0; i < 500 && !condition(); i++)
-        {
-            Dispatcher.UIThread.RunJobs();
-            await Task.Delay(10);
-        }
-        Assert.True(condition());
     }
 
     [AvaloniaFact]
@@ -106,7 +95,7 @@ public class TortarexTests
         Dispatcher.UIThread.RunJobs();
 
         Assert.Equal(PowerModes.FullPower, page.GeneralAdcSettings.PowerMode);
-        Assert.Equal(["4500"], Spi(board));
+        Assert.Equal(["4500"], SpiFrames(board));
         Assert.Equal("Id: 0 (0x0)", Assert.IsType<MessageDialogViewModel>(services.GetRequiredService<TalneNex.ViewModels.MainWindowViewModel>().Overlay).Text);
     }
 
@@ -200,7 +189,7 @@ public class TortarexTests
         gains.GetDefaultsCommand.Execute(null);
 
         // The stand-in reads back the zeros clocked out after each GAIN_n read command.
-        Assert.Equal(["FFFFFFFFFFFFFFFF", "71000000", "72000000", "73000000", "74000000", "75000000", "76000000", "77000000", "78000000"], Spi(board));
+        Assert.Equal(["FFFFFFFFFFFFFFFF", "71000000", "72000000", "73000000", "74000000", "75000000", "76000000", "77000000", "78000000"], SpiFrames(board));
         Assert.All(gains.Gains, g => Assert.Equal(0u, g.Value));
     }
 
@@ -223,7 +212,7 @@ public class TortarexTests
 
         // Reset, ADC_CONTROL standby (DATA_STATUS, low power), CHANNEL_0 (enabled, AIN0-DGND, setup 0),
         // CONFIG_0, FILTER_0, OFFSET_0 at their reset values, GAIN_3, ADC_CONTROL continuous, STATUS, DATA.
-        var spi = Spi(board);
+        var spi = SpiFrames(board);
         Assert.Equal(["FFFFFFFFFFFFFFFF", "010408", "098013", "190860", "21060180", "29800000", "34500000", "010400", "4000", "4200000000"], spi[..10]);
         Assert.Equal("FFFFFFFFFFFFFFFF", spi[^9]);
         // Code 0 of a bipolar setup with REFIN1 (taken as 2.5 V) and gain 1.
@@ -294,6 +283,6 @@ public class TortarexTests
         var (code, value, status) = device.GetContinuousData(CancellationToken.None).First();
 
         Assert.Equal((0u, volts, (byte)0), (code, value, status.ActiveChannel));
-        Assert.Equal(adcControl, Spi(board)[0]);
+        Assert.Equal(adcControl, SpiFrames(board)[0]);
     }
 }
