@@ -3,6 +3,8 @@ using Avalonia.Headless.XUnit;
 using Microsoft.Extensions.DependencyInjection;
 using TalneNex.Core;
 using TalneNex.Core.Services;
+using TalneNex.GenericGpio;
+using TalneNex.Services;
 
 namespace TalneNex.Tests;
 
@@ -46,5 +48,26 @@ public class BoardTests
         Assert.True((bool)device.Pins[1].Read());
         device.Dispose();
         Assert.False(services.GetRequiredService<GpioController>().IsPinOpen(22));
+    }
+
+    [AvaloniaFact]
+    public async Task A_line_two_modules_share_stays_open_until_the_last_of_them_is_deleted()
+    {
+        using var services = await TestProgram.Start();
+        var container = services.GetRequiredService<ModulesContainer>();
+        var spi = new[] { services.AddSpiModule("", le: 2), services.AddSpiModule("", le: 2) };
+        var gpio = new[] { services.AddParallelModule("GenericGpio", 1), services.AddParallelModule("GenericGpio", 1) };
+        container.Remove(spi[0]);
+        container.Remove(gpio[0]);
+        var board = TestProgram.WatchBoard();
+
+        TestProgram.Press(TestProgram.Show(spi[1]), "Запись");
+        ((GenericGpioVM)TestProgram.Show(gpio[1]).DataContext!).WriteParallel();
+
+        Assert.Equal(["GPIO 6 Low", "SPI 0 write DEAD", "GPIO 6 High", "GPIO 4 Low"], board());
+        container.Remove(spi[1]);
+        container.Remove(gpio[1]);
+        var controller = services.GetRequiredService<GpioController>();
+        Assert.False(controller.IsPinOpen(6) || controller.IsPinOpen(4));
     }
 }

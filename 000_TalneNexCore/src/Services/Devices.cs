@@ -24,6 +24,8 @@ public interface ISpiDeviceWrapper : ISpiDevice, IDisposable
 /// </summary>
 public class SpiDeviceFactory(GpioController gpioController, Func<SpiConnectionSettings, SpiDevice> createSpiDevice)
 {
+    private readonly PinUsers _pinUsers = new(gpioController);
+
     public ISpiDeviceWrapper CreateInstance(SpiDeviceOptions options, Action<SpiConnectionSettings> configure,
         ISerialPortService serialPortService)
     {
@@ -31,10 +33,12 @@ public class SpiDeviceFactory(GpioController gpioController, Func<SpiConnectionS
         configure(settings);
         var le = options.LePin.Le.Gpio;
         if (!gpioController.IsPinOpen(le)) gpioController.OpenPin(le, PinMode.Output, PinValue.High);
-        return new SpiDeviceWrapper(createSpiDevice(settings), gpioController, le);
+        _pinUsers.Add(le);
+        return new SpiDeviceWrapper(createSpiDevice(settings), gpioController, le, _pinUsers);
     }
 
-    private sealed class SpiDeviceWrapper(SpiDevice device, GpioController gpioController, int le) : ISpiDeviceWrapper
+    private sealed class SpiDeviceWrapper(SpiDevice device, GpioController gpioController, int le, PinUsers pinUsers)
+        : ISpiDeviceWrapper
     {
         private void Selected(Action action)
         {
@@ -76,7 +80,7 @@ public class SpiDeviceFactory(GpioController gpioController, Func<SpiConnectionS
         public void Dispose()
         {
             device.Dispose();
-            if (gpioController.IsPinOpen(le)) gpioController.ClosePin(le);
+            pinUsers.Release(le);
         }
     }
 }
@@ -97,13 +101,16 @@ public interface IParallelDeviceWrapper : IDisposable
 
 public class ParallelDeviceFactory(GpioController gpioController) : IParallelDeviceFactory
 {
+    private readonly PinUsers _pinUsers = new(gpioController);
+
     public IParallelDeviceWrapper CreateInstance(ParallelDeviceOptions options, PinMode initialMode)
     {
         var pins = options.Pins.Select(p => gpioController.OpenPin(p.Pin.Gpio, initialMode)).ToArray();
-        return new ParallelDeviceWrapper(pins, options, gpioController);
+        foreach (var pin in pins) _pinUsers.Add(pin.PinNumber);
+        return new ParallelDeviceWrapper(pins, options, _pinUsers);
     }
 
-    private sealed class ParallelDeviceWrapper(GpioPin[] pins, ParallelDeviceOptions options, GpioController gpioController)
+    private sealed class ParallelDeviceWrapper(GpioPin[] pins, ParallelDeviceOptions options, PinUsers pinUsers)
         : IParallelDeviceWrapper
     {
         public GpioPin[] Pins { get; } = pins;
@@ -111,8 +118,27 @@ public class ParallelDeviceFactory(GpioController gpioController) : IParallelDev
 
         public void Dispose()
         {
-            foreach (var pin in Pins)
-                if (gpioController.IsPinOpen(pin.PinNumber)) gpioController.ClosePin(pin.PinNumber);
+            foreach (var pin in Pins) pinUsers.Release(pin.PinNumber);
         }
+    }
+}
+
+/// <summary>
+/// How many open devices use each pin: modules may share a line, and it is closed only when the
+/// last of them is disposed.
+/// </summary>
+internal sealed class PinUsers(GpioController gpioController)
+{
+    private readonly Dictionary<int, int> _count = [];
+
+    public void Add(int pin)
+    {
+        lock (_count) _count[pin] = _count.GetValueOrDefault(pin) + 1;
+    }
+
+    public void Release(int pin)
+    {
+        lock (_count)
+            if (--_count[pin] == 0 && gpioController.IsPinOpen(pin)) gpioController.ClosePin(pin);
     }
 }
