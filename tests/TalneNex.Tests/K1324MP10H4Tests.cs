@@ -67,20 +67,23 @@ public class K1324MP10H4Tests
     }
 
     [AvaloniaFact]
-    public async Task Block_write_with_st_conv_polls_register_9_and_lights_the_end_of_conversion()
+    public async Task Block_write_with_st_conv_polls_register_9_lights_the_end_of_conversion_and_reads_the_adc_byte()
     {
         using var services = await TestProgram.Start();
         var view = Show(services.AddSpiModule(Block));
+        ((BlockUIVM)view.DataContext!).DeviceState.Register8Settings.AdcoutValue = 0x142;
         var board = TestProgram.WatchBoard();
         var eoc = All<Ellipse>(view).Single();
         Assert.Equal(Colors.Gray, ((ISolidColorBrush)eoc.Fill!).Color);
 
+        All<NumberBox>(view)[0].Value = 3;
         Check(view, "Начало преобразования АЦП").IsChecked = true;
         Click(view, "Запись");
         await Settle();
 
-        Assert.Equal(["7018", "8000", "9000", "9800"], SpiFrames(board)[^4..]);
+        Assert.Equal(["7318", "8342", "9300", "9B00", "8B42"], SpiFrames(board)[^5..]);
         Assert.Equal(Colors.LimeGreen, ((ISolidColorBrush)eoc.Fill!).Color);
+        Assert.Contains(All<TextBlock>(view), t => t.Text == "66");
     }
 
     [AvaloniaTheory, InlineData(Plain), InlineData(Block)]

@@ -47,6 +47,20 @@ public class K1324MP10H4Device
         return result;
     }
 
+    /// <summary>
+    /// Sends the register in read mode with a full-duplex transfer and switches back to write mode;
+    /// the chip's answer is the last byte returned.
+    /// </summary>
+    public byte Read(IRegister register)
+    {
+        SetReadWriteMode(true);
+        var writeBytes = GetBytes(register);
+        var readBytes = new byte[writeBytes.Length];
+        _spi.TransferFullDuplex(writeBytes, readBytes);
+        SetReadWriteMode(false);
+        return readBytes[^1];
+    }
+
     public string GetBytesAsHexString(IRegister register)
     {
         return BinaryUtils.ConvertToHexString(GetBytes(register));

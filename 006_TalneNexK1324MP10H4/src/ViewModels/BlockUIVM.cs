@@ -314,11 +314,12 @@ public partial class BlockUIVM : ViewModelBase, IDisposable
             }
             _device.SetReadWriteMode(false);
             
-            // Once the flag is seen, polling stops and the event is signalled so that anything
-            // waiting on resetEvent is released.
+            // Once the flag is seen, polling stops, the ADC result is read from register 8 and the
+            // event is signalled so that anything waiting on resetEvent is released.
             if (DeviceState.Register9Settings.AdceocValue)
             {
                 _checkTimer.Stop();
+                DeviceState.Register8Settings.AdcoutValue = _device.Read(_registerList[8].ToRegister());
                 resetEvent.Set();
             }
         }

@@ -93,14 +93,7 @@ public partial class MainVM : ViewModelBase, IDisposable
     private void ReadAfterWrite()
     {
         Write();
-
-        _device.SetReadWriteMode(true);
-        var writeBytes = _device.GetBytes(_registerList[8].ToRegister());
-        var readBytes = new byte[writeBytes.Length];
-        _device._spi.TransferFullDuplex(writeBytes, readBytes);
-        _device.SetReadWriteMode(false);
-
-        DeviceState.Register8Settings.AdcoutValue = readBytes[^1];
+        DeviceState.Register8Settings.AdcoutValue = _device.Read(_registerList[8].ToRegister());
     }
 
     private void Write(IRegisterSettings registerSettings)
