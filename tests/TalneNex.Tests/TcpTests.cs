@@ -226,7 +226,23 @@ public class TcpTests
         await page.ChangePortCommand.ExecuteAsync(null).WaitAsync(Timeout);
         using (var client = await Session.Connect(s.Services, runningPort))
             Ok(await client.Send("modules_count"));
+        await Assert.ThrowsAsync<SocketException>(() => new TcpClient().ConnectAsync(IPAddress.Loopback, stoppedPort));
         Assert.Equal(runningPort, s.Services.GetRequiredService<ApplicationConfigurationService>().Configuration.Tcp.Port);
+    }
+
+    [AvaloniaFact]
+    public async Task Tcp_page_shows_the_listening_error_for_an_invalid_port_typed_while_running()
+    {
+        using var s = await Session.Start();
+        var page = s.Services.GetRequiredService<TcpServerConfigurationViewModel>();
+        var window = s.Services.GetRequiredService<MainWindowViewModel>();
+
+        page.Port = -5;
+        await page.ChangePortCommand.ExecuteAsync(null).WaitAsync(Timeout);
+
+        await TestProgram.Until(() => window.Overlay is Dialogs.MessageDialogViewModel);
+        Assert.StartsWith("Ошибка прослушивания порта -5", ((Dialogs.MessageDialogViewModel)window.Overlay!).Text);
+        Assert.False(s.Services.GetRequiredService<ITcpCommandListenerService>().Enabled);
     }
 
     private static string Status(string status, JsonElement reply)

@@ -191,7 +191,7 @@ public class TcpCommandListenerService : IDisposable, INotifyPropertyChanged, IT
         if (Enabled)
         {
             await Stop();
-            _tcpListener = new TcpListener(System.Net.IPAddress.Any, _port);
+            _tcpListener = null;
             Start();
         }
         else _tcpListener = null;
