@@ -211,6 +211,7 @@ public class TcpTests
         var listener = s.Services.GetRequiredService<ITcpCommandListenerService>();
         var page = s.Services.GetRequiredService<TcpServerConfigurationViewModel>();
         var (oldPort, stoppedPort, runningPort) = (listener.Port, Session.FreePort(), Session.FreePort());
+        await s.Write(Session.Frame("modules_count")[..8]); // the client falls silent mid-frame
 
         await page.ToggleCommand.ExecuteAsync(null).WaitAsync(Timeout);
         Assert.False(listener.Enabled);

@@ -37,7 +37,7 @@ public class DummyTcpCommandListenerService : ITcpCommandListenerService, INotif
         get => _port;
         private set
         {
-            _port = value;
+            SetField(ref _port, value);
             _applicationConfiguration.Configuration.Tcp.Port = value;
         }
     }

@@ -108,8 +108,8 @@ public class TcpCommandListenerService : IDisposable, INotifyPropertyChanged, IT
                     token.ThrowIfCancellationRequested();
 
                     // Читаем префикс (асинхронно, чтобы Stop не ждал молчащего клиента)
-                    var prefixBuffer = new byte[1];
-                    var prefixByte = await stream.ReadAsync(prefixBuffer, token) is 1 ? prefixBuffer[0] : -1;
+                    var byteBuffer = new byte[1];
+                    var prefixByte = await stream.ReadAsync(byteBuffer, token) is 1 ? byteBuffer[0] : -1;
                     // #+ - Отключился. Выходим
                     if (prefixByte == -1)
                         break;
@@ -133,11 +133,11 @@ public class TcpCommandListenerService : IDisposable, INotifyPropertyChanged, IT
                     // Читаем данные комманды
                     for (int i = 0; i < length; i++)
                     {
-                        var dataByte = stream.ReadByte();
+                        var dataByte = await stream.ReadAsync(byteBuffer, token) is 1 ? byteBuffer[0] : -1;
                         // #+ - Отключился. Выходим из цикла чтения
                         if (dataByte is -1) break;
 
-                        // ReadByte читает и перемещается в след. позицию
+                        // ReadAsync читает и перемещается в след. позицию; как и префикс, не держит Stop
                         data.Add((byte)dataByte);
                     }
 
@@ -196,7 +196,7 @@ public class TcpCommandListenerService : IDisposable, INotifyPropertyChanged, IT
         }
         else _tcpListener = null;
 
-        OnPropertyChanged();
+        OnPropertyChanged(nameof(Port));
     }
 
     public void Dispose() => Stop();

@@ -80,8 +80,8 @@ public partial class SelectActionViewModel : ViewModelBase
             return;
         try
         {
-            var readStream = await file.First().OpenReadAsync();
-            var reader = new StreamReader(readStream);
+            await using var readStream = await file.First().OpenReadAsync();
+            using var reader = new StreamReader(readStream);
             var json = await reader.ReadToEndAsync();
             var loadedModules = _modulesContainer.LoadModulesInfo(json, out var errors);
             // Per-module errors do not stop the import: they are shown, and the modules that did
