@@ -8,7 +8,7 @@ public static class OperationResultsExtensions
     {
         if (result == OperationResults.Success)
             return;
-        if (result == OperationResults.Timeout)
+        if (result.IsFail())
             throw new IOException(result.ToString("G"));
     }
 

@@ -56,6 +56,13 @@ public partial class ConfigVM : ViewModelBase, IRecipient<ConfigPageChangeMessag
         messenger.Register<ConfigPageChangeMessage>(this);
     }
 
+    /// <summary>
+    /// A configuration page is built anew for each edit, so the one left is disposed with its
+    /// subscriptions to the model; the list pages are kept.
+    /// </summary>
+    partial void OnContentChanged(ViewModelBase oldValue, ViewModelBase newValue) =>
+        (oldValue as ConfigurationConfigPageVM)?.Dispose();
+
     [RelayCommand]
     private void Back()
     {

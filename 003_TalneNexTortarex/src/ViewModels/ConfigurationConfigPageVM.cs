@@ -16,8 +16,8 @@ public class ConfigurationConfigPageVM : DisposableViewModelBase
     public static readonly EnumElementInfo<Pga>[] PgaElements = EnumHelper.Get<Pga>();
 
     /// <summary>
-    /// Backing wrappers are set once from the model's values, so the pickers open on the stored
-    /// selection.
+    /// Backing wrappers are set from the model's values, here and at each change of the model, so
+    /// the pickers show the stored selection.
     /// </summary>
     private EnumElementInfo<BurnoutCurrent> _burnout;
     private EnumElementInfo<RefSel> _refSel;
@@ -38,17 +38,17 @@ public class ConfigurationConfigPageVM : DisposableViewModelBase
         // we need to ignore notifications which provide the same values.
 
         this.WhenValueChanged(m => m.Configuration.Burnout, true)
-            .Subscribe(_ => OnPropertyChanged(nameof(Burnout)))
+            .Subscribe(v => { _burnout = EnumHelper.Get(v); OnPropertyChanged(nameof(Burnout)); })
             .DisposeWith(Disposable);
 
-        // Each subscription fires once at subscribe time, which only raises PropertyChanged on the
-        // wrapper, so a bound picker re-reads the current value.
+        // Each subscription fires once at subscribe time and at every later change of the model,
+        // refreshes the wrapper from it and raises PropertyChanged, so a bound picker re-reads it.
         this.WhenValueChanged(m => m.Configuration.RefSel, true)
-            .Subscribe(_ => OnPropertyChanged(nameof(RefSel)))
+            .Subscribe(v => { _refSel = EnumHelper.Get(v); OnPropertyChanged(nameof(RefSel)); })
             .DisposeWith(Disposable);
 
         this.WhenValueChanged(m => m.Configuration.Pga, true)
-            .Subscribe(_ => OnPropertyChanged(nameof(Pga)))
+            .Subscribe(v => { _pga = EnumHelper.Get(v); OnPropertyChanged(nameof(Pga)); })
             .DisposeWith(Disposable);
     }
 
