@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.Device.Gpio;
+using Avalonia.Threading;
 using CommunityToolkit.Mvvm.ComponentModel;
 using TalneNex.Core;
 using TalneNex.Core.Devices;
@@ -204,9 +205,9 @@ public class GenericGpioVM : ViewModelBase, IDisposable
             if (_autoRead == value) return;
             if (value)
             {
-                // Starts at once and repeats on a thread-pool thread, so pin state and Number
-                // change off the UI thread.
-                _autoReadTimer = new System.Threading.Timer(o => ReadParallel(), null, 0, AutoReadRate);
+                // Starts at once and repeats; each tick reads on the UI thread, where the pin list,
+                // Number and the flag are edited and bound.
+                _autoReadTimer = new System.Threading.Timer(o => Dispatcher.UIThread.Post(ReadParallel), null, 0, AutoReadRate);
             }
             else
             {
@@ -228,7 +229,7 @@ public class GenericGpioVM : ViewModelBase, IDisposable
                 _autoReadTimer?.Dispose();
                 // The same 1 to 100000 ms clamp is applied to the timer and the stored value so
                 // they agree.
-                _autoReadTimer = new System.Threading.Timer(o => ReadParallel(), null, 0, value.Range(1, 100_000));
+                _autoReadTimer = new System.Threading.Timer(o => Dispatcher.UIThread.Post(ReadParallel), null, 0, value.Range(1, 100_000));
             }
             SetProperty(ref _autoReadRate, value.Range(1, 100_000));
         }
@@ -248,13 +249,14 @@ public class GenericGpioVM : ViewModelBase, IDisposable
                 // afterwards.
                 PinsState[PinCount - 1 - i].State = (bool)dataPin.Read();
             }
-            // Not reset on an exception, so after a failed read the flag stays set and later pin
-            // edits no longer update Number until a successful read or number change clears it.
+            // Reset on an exception too, so after a failed read later pin edits still update
+            // Number.
             _pinsStateChanging = false;
             PinsStateChanged();
         }
         catch (Exception ex)
         {
+            _pinsStateChanging = false;
             _moduleTools.LogErrorAndShowMessage(ex, $"Ошибка\n{ex.ToShortString()}");
         }
     }

@@ -75,11 +75,14 @@ public class GenericGpioTests
         vm.Number = 3;
         vm.WriteParallel();
         vm.Number = 0;
+        var offUiThread = false;
+        vm.PropertyChanged += (_, _) => offUiThread |= !Dispatcher.UIThread.CheckAccess();
         vm.AutoReadRate = 20;
         vm.AutoRead = true;
         await Until(() => vm.Number == 3);
         vm.AutoRead = false;
         Assert.Equal(3u, vm.Number);
+        Assert.False(offUiThread);
     }
 
     [AvaloniaFact]
