@@ -104,6 +104,9 @@ public class K1324MP10H4Tests
 
         device.SetAddress(5);
         Assert.Equal([0x75, 0x10], device.GetBytes(new Register7 { VTEMP_OUT_EN = true }));
+        // A register's Default is that register with its own defaults (LIN_RSEL 10 in register 4).
+        Assert.Equal([0x15, 0x00], device.GetBytes(Register1.Default));
+        Assert.Equal([0x45, 0x0A], device.GetBytes(Register4.Default));
 
         device.SetAddress(9);
         device.SetReadWriteMode(true);

@@ -43,5 +43,5 @@ public struct Register1 : IRegister
 
     public byte[] GetId() => BinaryUtils.GetBytes(_id);
 
-    public static readonly Register0 Default = new Register0();
+    public static readonly Register1 Default = new Register1();
 }

@@ -41,5 +41,5 @@ public struct Register2 : IRegister
 
     public byte[] GetId() => BinaryUtils.GetBytes(_id);
 
-    public static readonly Register0 Default = new Register0();
+    public static readonly Register2 Default = new Register2();
 }

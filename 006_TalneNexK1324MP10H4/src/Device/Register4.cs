@@ -44,5 +44,5 @@ public struct Register4 : IRegister
 
     public byte[] GetId() => BinaryUtils.GetBytes(_id);
 
-    public static readonly Register0 Default = new Register0();
+    public static readonly Register4 Default = new Register4();
 }

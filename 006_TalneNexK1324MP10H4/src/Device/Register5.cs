@@ -43,5 +43,5 @@ public struct Register5 : IRegister
 
     public byte[] GetId() => BinaryUtils.GetBytes(_id);
 
-    public static readonly Register0 Default = new Register0();
+    public static readonly Register5 Default = new Register5();
 }

@@ -78,5 +78,5 @@ public struct Register6 : IRegister
 
     public byte[] GetId() => BinaryUtils.GetBytes(_id);
 
-    public static readonly Register0 Default = new Register0();
+    public static readonly Register6 Default = new Register6();
 }

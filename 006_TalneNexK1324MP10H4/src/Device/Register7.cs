@@ -73,5 +73,5 @@ public struct Register7 : IRegister
 
     public byte[] GetId() => BinaryUtils.GetBytes(_id);
 
-    public static readonly Register0 Default = new Register0();
+    public static readonly Register7 Default = new Register7();
 }

@@ -35,5 +35,5 @@ public struct Register8 : IRegister
 
     public byte[] GetId() => BinaryUtils.GetBytes(_id);
 
-    public static readonly Register0 Default = new Register0();
+    public static readonly Register8 Default = new Register8();
 }

@@ -42,5 +42,5 @@ public struct Register9 : IRegister
 
     public byte[] GetId() => BinaryUtils.GetBytes(_id);
 
-    public static readonly Register0 Default = new Register0();
+    public static readonly Register9 Default = new Register9();
 }

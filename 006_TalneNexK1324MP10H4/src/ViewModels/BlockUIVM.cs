@@ -201,7 +201,7 @@ public partial class BlockUIVM : ViewModelBase, IDisposable
     /// </summary>
     private void SubscribeToAllPropertyChanges<T>(T source, CompositeDisposable disposables)  where T : INotifyPropertyChanged
     {
-        source.PropertyChanged += (sender, args) =>
+        PropertyChangedEventHandler handler = (sender, args) =>
         {
             var propertyName = args.PropertyName;
             if (propertyName is null) return;
@@ -259,6 +259,9 @@ public partial class BlockUIVM : ViewModelBase, IDisposable
                 }
             }
         };
+        // Detached when the view model is disposed, so the settings no longer hold or update it.
+        source.PropertyChanged += handler;
+        disposables.Add(Disposable.Create(() => source.PropertyChanged -= handler));
     }
 
     
