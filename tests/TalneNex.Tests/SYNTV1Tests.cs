@@ -58,6 +58,29 @@ public class SYNTV1Tests
     }
 
     [AvaloniaFact]
+    public async Task A_deleted_modules_view_model_is_freed_though_its_register_settings_live_on()
+    {
+        using var services = await TestProgram.Start();
+        var (viewModel, settings) = AddAndDelete(services);
+
+        GC.Collect();
+        GC.WaitForPendingFinalizers();
+        GC.Collect();
+
+        Assert.False(viewModel.IsAlive);
+        GC.KeepAlive(settings);
+    }
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    private static (WeakReference, object) AddAndDelete(IServiceProvider services)
+    {
+        var module = services.AddSpiModule(Id);
+        var viewModel = ((SYNTV1Module)module.Instance!).Model;
+        services.GetRequiredService<ModulesContainer>().Remove(module);
+        return (new WeakReference(viewModel), viewModel.DeviceState.Register0Settings);
+    }
+
+    [AvaloniaFact]
     public async Task Settings_survive_save_and_restart_and_export_and_import()
     {
         var services = await TestProgram.Start();

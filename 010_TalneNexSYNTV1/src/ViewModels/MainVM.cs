@@ -108,7 +108,7 @@ public partial class MainVM : ViewModelBase, IDisposable
     /// </summary>
     private void SubscribeToAllPropertyChanges<T>(T source, CompositeDisposable disposables) where T : INotifyPropertyChanged
     {
-        source.PropertyChanged += (sender, args) =>
+        PropertyChangedEventHandler handler = (sender, args) =>
         {
             var propertyName = args.PropertyName;
 
@@ -159,6 +159,9 @@ public partial class MainVM : ViewModelBase, IDisposable
                 destProperty.SetValue(this, srcValue);
             }
         };
+        // Detached when the view model is disposed, so the settings no longer hold or update it.
+        source.PropertyChanged += handler;
+        disposables.Add(Disposable.Create(() => source.PropertyChanged -= handler));
     }
 
     [RelayCommand]
