@@ -24,8 +24,8 @@ public class GenericSpiTests
         Assert.Equal(("1F4", "111110100", "12"), (vm.HexWriteValue, vm.BinWriteValue, vm.BitsWriteValue));
         write[1].Text = "1012";
         Assert.Equal(("5", "5"), (vm.HexWriteValue, vm.DecWriteValue));
-        write[0].Text = "0x2g";
-        Assert.Equal(("2", "2", "4"), (vm.HexWriteValue, vm.DecWriteValue, vm.BitsWriteValue));
+        write[0].Text = "0x2g"; // the "0" of "0x" stays as a leading zero
+        Assert.Equal(("02", "2", "8"), (vm.HexWriteValue, vm.DecWriteValue, vm.BitsWriteValue));
     }
 
     [AvaloniaFact]
@@ -51,7 +51,7 @@ public class GenericSpiTests
         Press(view, "Запись и чтение");
 
         Assert.Equal(["GPIO 5 Low", "SPI 0 write 01F4", "GPIO 5 High"], board());
-        Assert.Equal(("1F4", "500", "12"), (vm.HexResponceValue, vm.DecResponceValue, vm.BitsResponceValue));
+        Assert.Equal(("01F4", "500", "16"), (vm.HexResponceValue, vm.DecResponceValue, vm.BitsResponceValue));
     }
 
     [AvaloniaFact]
@@ -65,7 +65,7 @@ public class GenericSpiTests
         Press(view, "Чтение после записи");
 
         Assert.Equal(["GPIO 5 Low", "SPI 0 write DEAD", "SPI 0 write 0ABC", "GPIO 5 High"], board());
-        Assert.Equal(("ABC", "2748"), (vm.HexResponceValue, vm.DecResponceValue));
+        Assert.Equal(("0ABC", "2748"), (vm.HexResponceValue, vm.DecResponceValue));
     }
 
     [AvaloniaFact]

@@ -54,9 +54,11 @@ namespace TalneNex.GenericSPI.ViewModels
 
         #region Write Form Bindings Observers
         /// <summary>
-        /// Each observer writes the other two bases, which fires their observers in turn. The
-        /// generated setters skip unchanged values, so the chain stops once all three agree. Text
-        /// that fails to parse leaves the other fields as they were.
+        /// Each observer writes the other two bases. The binary and decimal ones fire the others'
+        /// observers in turn, and the generated setters skip unchanged values, so the chain stops
+        /// once all three agree; the hex one sets the other two without their observers, so these
+        /// never write the hex back without its leading zeros. Text that fails to parse leaves the
+        /// other fields as they were.
         /// </summary>
         partial void OnBinWriteValueChanged(string value)
         {
@@ -80,8 +82,8 @@ namespace TalneNex.GenericSPI.ViewModels
         {
             if (long.TryParse(value, NumberStyles.HexNumber, null, out long parsed_long))
             {
-                DecWriteValue = parsed_long.ToString();
-                BinWriteValue = Convert.ToString(parsed_long, 2);
+                SetProperty(ref _decWriteValue, parsed_long.ToString(), nameof(DecWriteValue));
+                SetProperty(ref _binWriteValue, Convert.ToString(parsed_long, 2), nameof(BinWriteValue));
                 // The bit count comes from the hex text length, so leading zeros count: "00FF"
                 // gives 16, "FF" gives 8. Only the hex observer sets it; edits in the other bases
                 // reach it through HexWriteValue.
@@ -113,8 +115,8 @@ namespace TalneNex.GenericSPI.ViewModels
         {
             if (long.TryParse(value, NumberStyles.HexNumber, null, out long parsed_long))
             {
-                DecReadValue = parsed_long.ToString();
-                BinReadValue = Convert.ToString(parsed_long, 2);
+                SetProperty(ref _decReadValue, parsed_long.ToString(), nameof(DecReadValue));
+                SetProperty(ref _binReadValue, Convert.ToString(parsed_long, 2), nameof(BinReadValue));
                 BitsReadValue = (HexReadValue.Length * 4).ToString();
             }
         }
@@ -143,8 +145,8 @@ namespace TalneNex.GenericSPI.ViewModels
         {
             if (long.TryParse(value, NumberStyles.HexNumber, null, out long parsed_long))
             {
-                DecResponceValue = parsed_long.ToString();
-                BinResponceValue = Convert.ToString(parsed_long, 2);
+                SetProperty(ref _decResponceValue, parsed_long.ToString(), nameof(DecResponceValue));
+                SetProperty(ref _binResponceValue, Convert.ToString(parsed_long, 2), nameof(BinResponceValue));
                 BitsResponceValue = (HexResponceValue.Length * 4).ToString();
             }
         }
