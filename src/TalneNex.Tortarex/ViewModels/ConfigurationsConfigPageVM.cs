@@ -42,10 +42,10 @@ public partial class ConfigurationsConfigPageVM : DisposableViewModelBase
     {
         // The new configuration's number is its index at the end of the list.
         var num = Configurations.Count;
-        var ch = new Configuration((byte)num);
-        Configurations.Add(ch);
+        var configuration = new Configuration((byte)num);
+        Configurations.Add(configuration);
 
-        _messenger.Send(new ConfigPageChangeMessage(ch));
+        _messenger.Send(new ConfigPageChangeMessage(configuration));
     }
 
     [RelayCommand]
