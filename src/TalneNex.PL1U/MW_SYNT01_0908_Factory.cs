@@ -29,7 +29,6 @@ public class MW_SYNT01_0908_Factory : ModuleFactory
     {
         // Options must be SpiDeviceOptions, otherwise the cast throws before any SPI device is
         // created.
-        var module = new MW_SYNT01_0908_Module(serviceProvider, (SpiDeviceOptions)deviceOptions);
-        return module;
+        return new MW_SYNT01_0908_Module(serviceProvider, (SpiDeviceOptions)deviceOptions);
     }
 }
