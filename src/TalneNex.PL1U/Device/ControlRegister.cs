@@ -23,7 +23,7 @@ namespace TalneNex.PL1U.Device
         /// </summary>
         public ControlRegister(ulong register)
         {
-            _register = register & (ulong)BinaryUtils.CreateBitmask<ulong>(48);
+            _register = register & BinaryUtils.CreateBitmask<ulong>(48);
         }
 
         public OutputMultiplexerOperatingMode OutputMultiplexerOperatingMode
