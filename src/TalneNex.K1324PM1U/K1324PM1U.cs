@@ -52,7 +52,6 @@ namespace TalneNex.K1324PM1U
 			_moduleTools = (IModuleTools)serviceProvider.GetService(typeof(IModuleTools));
 
 			var deviceFactory = (IParallelDeviceFactory)serviceProvider.GetService(typeof(IParallelDeviceFactory));
-			var serialPortService = (ISerialPortService)serviceProvider.GetService(typeof(ISerialPortService));
 
 			_parallelDevice = deviceFactory.CreateInstance(deviceOptions, PinMode.Output);
 		}
