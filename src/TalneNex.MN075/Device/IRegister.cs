@@ -6,7 +6,7 @@ namespace TalneNex.MN075.Device
     public interface IRegister
     {
         /// <summary>
-        /// Метод возвращает регистр в виде 3 байтового массива
+        /// Метод возвращает регистр в виде 4 байтового массива
         /// </summary>
         byte[] GetBytes();
     }

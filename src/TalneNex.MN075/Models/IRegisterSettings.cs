@@ -3,7 +3,7 @@ using TalneNex.MN075.Device;
 namespace TalneNex.MN075.Models
 {
     /// <summary>
-    /// Converts between a settings object and its three-byte register form; FromRegister returns a
+    /// Converts between a settings object and its four-byte register form; FromRegister returns a
     /// settings object filled from the register.
     /// </summary>
     internal interface IRegisterSettings
