@@ -50,10 +50,8 @@ public partial class MainVM : ViewModelBase, IDisposable
             _register3Settings
         ];
 
-        // Each settings object must derive from ObservableObject, or this cast throws
-        // InvalidCastException.
         foreach (var registerSettings in _registerList)
-            SubscribeToAllPropertyChanges((ObservableObject)registerSettings, _disposable);
+            SubscribeToAllPropertyChanges(registerSettings, _disposable);
     }
 
     public DeviceState DeviceState { get; }
