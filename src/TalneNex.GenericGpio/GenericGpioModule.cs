@@ -40,7 +40,6 @@ public sealed class GenericGpioModule : ModuleInstance, IDisposable
     {
         _moduleTools = serviceProvider.GetRequiredService<IModuleTools>();
         var parallelDeviceFactory = serviceProvider.GetRequiredService<IParallelDeviceFactory>();
-        var serialPortService = serviceProvider.GetRequiredService<ISerialPortService>();
 
         // The group is created as outputs; reading later switches individual pins to input and
         // writing switches them back.
