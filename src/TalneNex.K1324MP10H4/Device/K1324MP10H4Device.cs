@@ -31,14 +31,14 @@ public class K1324MP10H4Device
         var idBytes = register.GetId();
         // Index 3 is the byte that BinaryUtils.GetBytes puts last. The payload in result[1] uses
         // the same index.
-        var idMsb = idBytes[3];
-        var v1 = (byte)(idMsb & 0b00001111);
+        var idLowByte = idBytes[3];
+        var idNibble = (byte)(idLowByte & 0b00001111);
 
-        var v2 = (byte)(_read_write ? 0b00000001 : 0b00000000);
+        var readWriteBit = (byte)(_read_write ? 0b00000001 : 0b00000000);
         // Only the low three bits of the address are kept, so addresses 8 and above wrap around.
-        var v3 = (byte)(_addr & 0b00000111);
+        var addressBits = (byte)(_addr & 0b00000111);
 
-        var firstByte = (byte)((v1 << 4) | (v2 << 3) | v3);
+        var firstByte = (byte)((idNibble << 4) | (readWriteBit << 3) | addressBits);
         result[0] = firstByte;
 
         var regBytes = register.GetBytes();
