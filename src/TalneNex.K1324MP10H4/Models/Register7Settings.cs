@@ -60,24 +60,24 @@ public partial class Register7Settings : ObservableObject, IRegisterSettings
     }
 
     [ObservableProperty]
-    bool _softresetEnable = false!;
+    bool _softresetEnable = false;
 
     [ObservableProperty]
-    bool _adcenEnable = false!;
+    bool _adcenEnable = false;
 
     [ObservableProperty]
-    bool _adcclkfreqselEnable = false!;
+    bool _adcclkfreqselEnable = false;
 
     [ObservableProperty]
-    bool _stconvEnable = false!;
+    bool _stconvEnable = false;
 
     /// <summary>
     /// This is the only flag that defaults to true. A fresh settings object therefore produces a
     /// raw value of 0x10 (bit 4 set).
     /// </summary>
     [ObservableProperty]
-    bool _vtempoutenEnable = true!;
+    bool _vtempoutenEnable = true;
 
     [ObservableProperty]
-    bool _vdetoutenEnable = false!;
+    bool _vdetoutenEnable = false;
 }
