@@ -302,16 +302,16 @@ public partial class BlockUIVM : ViewModelBase, IDisposable
             // Each byte is two hex characters, so halving the hex string's length gives the number
             // of bytes register 9 takes on the bus. The buffer is then filled with the same bytes
             // that are sent.
-            Span<byte> readBits = stackalloc byte[_device.GetBytesAsHexString(_registerList[9].ToRegister()).Length / 2];
-            BinaryUtils.ConvertStringToByteSpan(_device.GetBytesAsHexString(_registerList[9].ToRegister())).CopyTo(readBits);
-            var writeBits = BinaryUtils.ConvertStringToByteSpan(_device.GetBytesAsHexString(_registerList[9].ToRegister()));
-            // A full-duplex transfer shifts the register 9 bytes out and fills readBits with what
+            Span<byte> readBytes = stackalloc byte[_device.GetBytesAsHexString(_registerList[9].ToRegister()).Length / 2];
+            BinaryUtils.ConvertStringToByteSpan(_device.GetBytesAsHexString(_registerList[9].ToRegister())).CopyTo(readBytes);
+            var writeBytes = BinaryUtils.ConvertStringToByteSpan(_device.GetBytesAsHexString(_registerList[9].ToRegister()));
+            // A full-duplex transfer shifts the register 9 bytes out and fills readBytes with what
             // the chip returns in the same clock cycles.
-            _device._spi.TransferFullDuplex(writeBits, readBits);
+            _device._spi.TransferFullDuplex(writeBytes, readBytes);
 
             // Only the last received byte is checked. A zero there is taken as conversion done,
             // and the flag stays set until something else clears it.
-            if (readBits[readBits.Length-1] == 0)
+            if (readBytes[readBytes.Length-1] == 0)
             {
                 DeviceState.Register9Settings.AdceocValue = true;
             }
