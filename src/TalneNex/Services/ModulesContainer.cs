@@ -154,8 +154,7 @@ public class ModulesContainer : INotifyPropertyChanged
     public JsonElement ExportModules(IEnumerable<Core.Module> modules)
     {
         var savedItems = modules.Select(ModuleSaveModel.FromModule);
-        var element = JsonSerializer.SerializeToElement(savedItems, ModuleSaveModel.ExportJsonOptions);
-        return element;
+        return JsonSerializer.SerializeToElement(savedItems, ModuleSaveModel.ExportJsonOptions);
     }
 
     public Core.Module[] ImportModules(string json, out string[] errors)
@@ -195,13 +194,11 @@ public class ModulesContainer : INotifyPropertyChanged
             return (module, m.OnModuleCreated);
         }).ToList();
 
-        var modulesCollection = result.Select(m =>
+        return result.Select(m =>
         {
             if (m.module.Enabled) m.OnModuleCreated.Invoke(m.module);
             return m.module;
         }).ToArray();
-
-        return modulesCollection;
     }
 
     private Core.Module[] LoadModules(ModuleSaveModel[] savedModules, out string[] errors)
@@ -427,8 +424,7 @@ public class ModulesContainer : INotifyPropertyChanged
         bool enabled = true)
     {
         reference ??= GetModuleReference();
-        var module = moduleInfo.Create(_serviceProvider, deviceOptions, reference, color, data, enabled);
-        return module;
+        return moduleInfo.Create(_serviceProvider, deviceOptions, reference, color, data, enabled);
     }
 
     /// <summary>
