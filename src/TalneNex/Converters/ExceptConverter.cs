@@ -21,9 +21,9 @@ namespace TalneNex.Converters
 			{
 				// Every value after the first is excluded; matching uses Equals, and a null
 				// element is kept only when no excluded value is null.
-				var loads = element == null ? except.All(e => e != null) : except.All(e => !element.Equals(e));
+				var keep = element == null ? except.All(e => e != null) : except.All(e => !element.Equals(e));
 
-				if (loads) results.Add(element);
+				if (keep) results.Add(element);
 			}
 			return results;
 		}

@@ -64,15 +64,15 @@ public class TcpCommandListenerService : IDisposable, INotifyPropertyChanged, IT
     public Task Start(bool attachExceptionHandling = true)
     {
         _cancellationTokenSource = new CancellationTokenSource();
-        var getExecution = Task.Run(() => Execute(_cancellationTokenSource.Token));
-        _executionTask = getExecution.ContinueWith(_ =>
+        var execution = Task.Run(() => Execute(_cancellationTokenSource.Token));
+        _executionTask = execution.ContinueWith(_ =>
         {
             _tcpListener?.Stop();
             Enabled = false;
             _executionTask = null;
         });
         if (attachExceptionHandling)
-            getExecution.ContinueWith(task =>
+            execution.ContinueWith(task =>
             {
                 var exception = task.Exception!.InnerException!;
                 // При отключении от Execute вылетает это исключение

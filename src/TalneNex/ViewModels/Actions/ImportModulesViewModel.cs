@@ -39,8 +39,8 @@ public partial class ImportModulesViewModel : ViewModelBase
     {
         // Only the selected definitions become modules. They are appended to the existing ones,
         // then the view switches to module editing.
-        var array = _modulesContainer.CreateModules(SelectedModules);
-        _modulesContainer.Modules.AddRange(array);
+        var modules = _modulesContainer.CreateModules(SelectedModules);
+        _modulesContainer.Modules.AddRange(modules);
         WeakReferenceMessenger.Default.Send(MainViewChangeMessage.ModulesEdit);
     }
 
