@@ -115,7 +115,7 @@ public class ScreensTests
         i2c.AddCommand.Execute(null);
         Assert.Equal(3, Container.Modules.Count);
         Assert.Equal([Container.Modules[2]], Devices.I2c[0].UsedAddresses[0x50]);
-        Assert.Equal([Container.Modules[2]], i2c.PinUsedByModules);
+        Assert.Equal([Container.Modules[2]], i2c.AddressUsedByModules);
     }
 
     [AvaloniaFact]

@@ -20,10 +20,10 @@ public partial class NewI2cModuleConfigurationViewModel : NewModuleConfiguration
 
     public string Title => ModuleInfo.Title;
 
-    [ObservableProperty, NotifyPropertyChangedFor(nameof(PinUsedByModules))]
+    [ObservableProperty, NotifyPropertyChangedFor(nameof(AddressUsedByModules))]
     private I2cBus _selectedI2cBus;
 
-    [ObservableProperty, NotifyPropertyChangedFor(nameof(IsFormValid)), NotifyPropertyChangedFor(nameof(PinUsedByModules))]
+    [ObservableProperty, NotifyPropertyChangedFor(nameof(IsFormValid)), NotifyPropertyChangedFor(nameof(AddressUsedByModules))]
     private uint _i2cAddress;
 
     /// <summary>
@@ -34,7 +34,7 @@ public partial class NewI2cModuleConfigurationViewModel : NewModuleConfiguration
     /// <summary>
     /// The modules already at the chosen bus and address; null when there are none.
     /// </summary>
-    public IReadOnlyList<Module>? PinUsedByModules =>
+    public IReadOnlyList<Module>? AddressUsedByModules =>
         SelectedI2cBus.UsedAddresses.TryGetValue(I2cAddress, out var modules) && modules.Count > 0 ? modules : null;
 
     protected override Module CreateModule()
