@@ -34,7 +34,7 @@ public interface ITcpCommandListenerService : INotifyPropertyChanged
 {
     bool Enabled { get; }
     int Port { get; }
-    Task Start(bool throwException = true);
+    Task Start(bool attachExceptionHandling = true);
     Task Stop();
     Task ChangePort(int port);
 }

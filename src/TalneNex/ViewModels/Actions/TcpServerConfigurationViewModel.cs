@@ -64,7 +64,7 @@ public partial class TcpServerConfigurationViewModel : ViewModelBase
             await TcpCommandListenerService.ChangePort(Port);
         }
         else
-            TcpCommandListenerService.Start(throwException: true);
+            TcpCommandListenerService.Start(attachExceptionHandling: true);
     }
 
     [RelayCommand(CanExecute = nameof(CanChangePort))]
