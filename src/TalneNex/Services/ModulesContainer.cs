@@ -111,9 +111,6 @@ public class ModulesContainer : INotifyPropertyChanged
 
     private static ModuleInfo[] GetAvailableModules()
     {
-        var sw = new Stopwatch();
-        sw.Start();
-        
         var catalog = new AggregateCatalog();
         // Only the existence check uses ExtensionsDirectoryName; the catalog scans the current
         // working directory for TalneNex.*.dll.
@@ -128,8 +125,6 @@ public class ModulesContainer : INotifyPropertyChanged
         var core = new ModulesCore();
         AttributedModelServices.ComposeParts(container, core);
 
-        sw.Stop();
-        
         var modulesArray = core.Modules.Select(m => new ModuleInfo(m.Metadata, m.Value)).ToArray();
 
         // A duplicate Id would make the lookups by Id below ambiguous, so loading fails as a whole
